@@ -1,0 +1,195 @@
+using System.Data;
+using System;
+using System.Reflection;
+using System.IO;
+namespace NDO.Provider
+{
+	#region 反射型Provider基类
+	/// <summary>
+	/// Base for drivers whose ADO.NET types are found by name at run time, so the driver assembly
+	/// need not be referenced when compiling.
+	/// </summary>
+	public abstract class ReflectionBaseProvider:DBProvider 
+	{
+		private Type connectionType=null;
+		private Type commandType=null;		
+		private Type dataAdapterType=null;
+		private Type dataParameterType=null;
+		
+		#region construction
+		public ReflectionBaseProvider(string providerAssemblyName
+									,string connectionTypeName
+									,string dataParameterTypeName
+									,string commandType
+									,string dataAdapterType) 
+		{
+			Init(providerAssemblyName
+				,connectionTypeName
+				,dataParameterTypeName
+				,commandType
+				,dataAdapterType);
+		}
+
+		private void Init(string providerAssemblyName
+						,string connectionTypeName
+						,string dataParameterTypeName
+						,string commandTypeName
+						,string dataAdapterTypeName)
+		{
+			//检查当前加载的Assembly类型
+			Assembly[] asms=System.AppDomain.CurrentDomain.GetAssemblies();
+			// The first assembly whose simple name matches supplies all four types, and the search
+			// stops there even if some of those types are not found in it.
+			foreach(Assembly asm in asms)
+			{
+				if(SearchProviderType(asm,providerAssemblyName
+										,connectionTypeName
+										,dataParameterTypeName
+										,commandTypeName
+										,dataAdapterTypeName))break;
+			}
+			//如果没有找到，尝试在Bin下手动加载
+			if(this.connectionType==null)
+			{
+				// This is reached only when no loaded assembly matched. Every file containing
+				// ".dll" in the base directory is loaded in turn until one matches.
+				string binPath=System.AppDomain.CurrentDomain.BaseDirectory;
+				foreach(string file in Directory.GetFiles(binPath))
+				{
+					if(file.ToLower().IndexOf(".dll")!=-1)
+					{
+						Assembly asm=Assembly.LoadFile(file);
+						if(SearchProviderType(asm,providerAssemblyName
+												,connectionTypeName
+												,dataParameterTypeName
+												,commandTypeName
+												,dataAdapterTypeName))break;
+					}
+				}
+			}
+
+			// Only the connection type is checked. The command, adapter and parameter types may
+			// still be null after a match.
+			if(this.connectionType==null)
+				throw new NullReferenceException("Not Found "+providerAssemblyName+" Assembly");
+		}
+
+		private bool SearchProviderType(Assembly asm
+										,string providerAssemblyName
+										,string connectionTypeName
+										,string dataParameterTypeName
+										,string commandTypeName
+										,string dataAdapterTypeName)
+		{
+			if(asm.GetName().Name==providerAssemblyName)
+			{
+				connectionType=asm.GetType(connectionTypeName);
+				dataParameterType=asm.GetType(dataParameterTypeName);
+				commandType=asm.GetType(commandTypeName);
+				dataAdapterType=asm.GetType(dataAdapterTypeName);
+				return true;
+			}
+			else
+				return false;
+		}
+		#endregion
+
+
+		public System.Type ConnectionType 
+		{
+			get { return connectionType; }
+		}
+
+		public System.Type DbCommandType 
+		{
+			get { return commandType; }
+		}
+
+		public System.Type DataParameterType 
+		{
+			get { return dataParameterType; }
+		}
+
+		public System.Type DataAdapterType 
+		{
+			get { return dataAdapterType; }
+		}
+
+		#region create the ado.net object
+		/// <summary>
+		/// These templates are static, so they are shared by every subclass in the process. The
+		/// first driver to create one fixes its type for all the others.
+		/// </summary>
+		private static IDbConnection conn=null;
+		private static IDbCommand cmd=null;
+		private static IDbDataAdapter adp=null;
+		private static IDataParameter param=null;
+
+		/// <summary>
+		/// 创建连接
+		/// </summary>
+		/// <returns></returns>
+		public override System.Data.IDbConnection CreateConnection() 
+		{
+			if (conn == null) 
+			{
+				// The connection string is copied onto the template only once, so each clone
+				// carries the first provider's string.
+				conn = Activator.CreateInstance(this.ConnectionType) as IDbConnection;
+				conn.ConnectionString = this.ConnectionString;
+			}
+			// Each call returns a clone, so callers never share the template instance itself.
+			return (conn as ICloneable).Clone() as IDbConnection;
+		}
+
+		/// <summary>
+		/// 创建Command
+		/// </summary>
+		/// <returns></returns>
+		public override System.Data.IDbCommand CreateCommand() 
+		{
+			if (cmd == null)
+				cmd = Activator.CreateInstance(this.DbCommandType) as IDbCommand;
+			return (cmd as ICloneable).Clone() as IDbCommand;
+		}
+
+		/// <summary>
+		/// 创建DataAdapter
+		/// </summary>
+		/// <returns></returns>
+		public override System.Data.IDbDataAdapter CreateDataAdapter() 
+		{
+			if (adp == null)
+				adp =Activator.CreateInstance(this.DataAdapterType) as IDbDataAdapter;
+			return (adp as ICloneable).Clone() as IDbDataAdapter;
+		}
+		
+		/// <summary>
+		/// 创建Parameter
+		/// </summary>
+		/// <returns></returns>
+		public override IDataParameter CreateParameter() 
+		{
+			if (param == null)
+				param = Activator.CreateInstance(this.DataParameterType) as IDataParameter;
+			return (param as ICloneable).Clone() as IDataParameter;
+		}
+		
+
+		/// <summary>
+		/// Size is set by reflection because IDataParameter does not expose it. This fails if the
+		/// runtime type has no settable Size property.
+		/// </summary>
+		public override IDataParameter CreateParameter(string paramName,DbType dbType,int size,ParameterDirection direction)
+		{
+			IDataParameter idp = base.CreateParameter(paramName,dbType,direction);
+			Type t = idp.GetType();
+			MethodInfo m = t.GetProperty("Size").GetSetMethod();
+			m.Invoke(idp,new Object[]{size});
+			return idp;
+		}
+		#endregion
+		
+	}
+	#endregion
+}

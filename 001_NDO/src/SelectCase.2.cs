@@ -1,0 +1,132 @@
+using System;
+using System.Data;
+using System.Collections;
+namespace NDO
+{
+    /// <summary>
+    /// One THEN branch of a CASE expression; it holds the value and at most one follow-on WHEN or
+    /// ELSE, so branches form a chain ending in an ELSE.
+    /// </summary>
+    public class CaseThen
+    {
+        internal object val = null;
+        private SelectCase cs = null;
+        protected internal CaseWhen when = null;
+        protected internal CaseElse caseElse = null;
+        public CaseThen(SelectCase cs, object val)
+        {
+            this.cs = cs;
+            this.val = val;
+        }
+        public CaseWhen When(object con)
+        {
+            if (con == null)
+            {
+                throw new NotFoundException("WHEN 的条件不能为空！");
+            }
+            this.when = new CaseWhen(this.cs, con);
+            return when;
+        }
+        public CaseElse Else(object val)
+        {
+            if (val == null)
+            {
+                throw new NotFoundException("else 的值不能为空！");
+            }
+            this.caseElse = new CaseElse(this.cs, val);
+            return this.caseElse;
+        }
+        /// <summary>
+        /// Writes this THEN and then the rest of the chain; a THEN with neither a following WHEN
+        /// nor an ELSE is rejected because the chain would have no end.
+        /// </summary>
+        internal void Parse()
+        {
+            if (when == null && caseElse == null)
+            {
+                throw new FormatException("至少需要一个WHEN 或ELSE！");
+            }
+            // The quoting choice follows the CASE column's type, not the type of the value, so a
+            // numeric value on a string column is still quoted.
+            switch (cs.col.DbType)
+            {
+                case DbType.AnsiString:
+                case DbType.String:
+                case DbType.Date:
+                case DbType.DateTime:
+                case DbType.Time:
+                case DbType.AnsiStringFixedLength:
+                case DbType.StringFixedLength:
+                    // Doubling single quotes keeps a value such as O'Brien a single literal:
+                    // 'O''Brien'.
+                    cs.sb.Append(" THEN '").Append(Convert.ToString(val).Replace("'", "''")).Append("'");
+                    break;
+                default:
+                    // Non-text values go in unquoted, using their ToString form.
+                    cs.sb.Append(" THEN ").Append(val);
+                    break;
+            }
+            // WHEN wins over ELSE: if both were set, the ELSE on this object is never written.
+            if (when != null)
+                this.when.Parse();
+            else
+                this.caseElse.Parse();
+        }
+    }
+    /// <summary>
+    /// Last link of a CASE chain; End returns the owning SelectCase so building can go on.
+    /// </summary>
+    public class CaseElse
+    {
+        internal object val = null;
+        private SelectCase cs = null;
+        public CaseElse(SelectCase cs, object val)
+        {
+            this.cs = cs;
+            this.val = val;
+        }
+        public SelectCase End()
+        {
+            return this.cs;
+        }
+        /// <summary>
+        /// Always closes the expression with END, so an ELSE is required for the CASE to be
+        /// terminated.
+        /// </summary>
+        internal void Parse()
+        {
+
+            cs.sb.Append(Cons.NewLineTab2);
+            switch (cs.col.DbType)
+            {
+                case DbType.AnsiString:
+                case DbType.String:
+                case DbType.Date:
+                case DbType.DateTime:
+                case DbType.Time:
+                case DbType.AnsiStringFixedLength:
+                case DbType.StringFixedLength:
+                    cs.sb.Append("ELSE '").Append(Convert.ToString(val).Replace("'", "''")).Append("'");
+                    break;
+                default:
+                    cs.sb.Append("ELSE ").Append(val);
+                    break;
+            }
+            cs.sb.Append(Cons.NewLineTab2).Append("END ");
+        }
+    }
+    public class CriteriaCollection : CollectionBase
+    {
+        public void Add(ICriteria criteria)
+        {
+            this.InnerList.Add(criteria);
+        }
+    }
+    public class JoinCollection : CollectionBase
+    {
+        public void Add(Join join)
+        {
+            this.InnerList.Add(join);
+        }
+    }
+}

@@ -1,0 +1,194 @@
+using System;
+using System.Collections;
+using System.IO;
+using NDO.Shell;
+using NDO.Common;
+using NDO.Driver;
+using NDO.Configuration;
+
+namespace NDO.Tools
+{
+    /// <summary>
+    /// Fills one NVelocity template per configured provider, either for all chosen tables at once
+    /// (preview) or once per table into files.
+    /// </summary>
+    public class SimpleGenerator : Generator
+    {
+        private string templateName;
+        //the path of the template file
+        public string TemplateName
+        {
+            get
+            {
+                return templateName;
+            }
+        }
+
+        private string outDir;
+        //the directory of output files
+        public string OutDir
+        {
+            get
+            {
+                return outDir;
+            }
+        }
+
+        /// <summary>
+        /// Init replaces this default with the configured outExtensionName, which is null when that
+        /// key is absent.
+        /// </summary>
+        private string extensionName = ".cs";
+        public string ExtensionName
+        {
+            get
+            {
+                return extensionName;
+            }
+        }
+
+        //获取输出文件名
+        public string GetOutFileName(string modelName)
+        {
+            // Joins with a backslash, so the path assumes Windows separators: outDir "Out", model
+            // "User", ".cs" gives "Out\User.cs".
+            return outDir + "\\" + modelName + extensionName;
+        }
+
+        //获取一个String log信息
+        protected StringWriter GetLog()
+        {
+            return new StringWriter();
+        }
+
+        //关闭此log.
+        protected void CloseLog(StringWriter log)
+        {
+            log.Close();
+        }
+
+        private Helper helper = null;
+        private string helperName = null;
+        public Helper Helper
+        {
+            // Created lazily and cached; a blank helper name gives CSHelper.
+            get
+            {
+                if (helper != null)
+                {
+                    return helper;
+                }
+                if (helperName == null || helperName.Trim() == "")
+                {
+                    helper = new CSHelper();
+                }
+                else
+                {
+                    try
+                    {
+                        Type type = ReflectionInfo.ClassForName(helperName);
+                        helper = Activator.CreateInstance(type) as Helper;
+                    }
+                    catch (Exception ex)
+                    {
+                        // A helper type that cannot be loaded or created is only logged and
+                        // replaced by CSHelper, so generation continues with C# mappings.
+                        LogInfo += ex.Message;
+                        helper = new CSHelper();
+                    }
+                }
+                return helper;
+            }
+        }
+
+        private NVelocityShell vs = null;
+        public override void Init(Provider p)
+        {
+            // The template path is relative to TemplatePath.
+            templateName = Generator.TemplatePath + p["templateName"];
+            outDir = p["outDir"];
+            helperName = p["helper"];
+            extensionName = p["outExtensionName"];
+            vs = new NVelocityShell(templateName);
+            // Every provider setting becomes a template variable under its own key, so templates
+            // can read custom settings directly.
+            foreach (string key in p.AllKeys)
+            {
+                vs.Put(key, p[key]);
+            }
+        }
+
+
+        public override string GeneratePreviewCode(string[] tbNames)
+        {
+            StringWriter log = this.GetLog();
+            log.WriteLine("Generating Preview Code .......");
+            ArrayList list = new ArrayList(tbNames.Length);
+            // Names not in the table list are treated as views.
+            foreach (string name in tbNames)
+            {
+                if (Driver.DbSchema.TableList.Contains(name))
+                {
+                    list.Add(Driver.GetTableSchema(name));
+                }
+                else
+                {
+                    list.Add(Driver.GetViewSchema(name));
+                }
+                log.WriteLine("Generate " + name);
+            }
+            // The preview template receives the whole list as "tbs", while Generate gives one
+            // schema per run as "tb"; a template serves only one of these modes.
+            vs.Put("driver", Driver);
+            vs.Put("tbs", list);
+            vs.Put("helper", Helper);
+            string result = vs.Invoke();
+            log.WriteLine("Generate Done!");
+            LogInfo = log.ToString();
+            this.CloseLog(log);
+            return result;
+        }
+
+        public override void Generate(string[] tbNames)
+        {
+            StringWriter log = this.GetLog();
+            // Without a usable output folder nothing is written and the reason is left in LogInfo.
+            if (Generator.CheckDirectory(this.outDir) == false)
+            {
+                log.WriteLine("必须正确的配置输出目录！");
+                LogInfo = log.ToString();
+                this.CloseLog(log);
+                return;
+            }
+            BasicTableSchema tableSchema = null;
+            log.WriteLine("Generating Code .......");
+
+            foreach (string name in tbNames)
+            {
+                // The schema is first read as a table for every name, views included, before the
+                // branch below chooses the table or view read.
+                tableSchema=Driver.GetTableSchema(name);
+                if (base.Driver.DbSchema.TableList.Contains(name))
+                {
+                    tableSchema = Driver.GetTableSchema(name);
+                }
+                else
+                {
+                    tableSchema = Driver.GetViewSchema(name);
+                }
+                // The same shell is reused, so values put for the previous table stay until
+                // overwritten here.
+                vs.Put("helper", Helper);
+                vs.Put("tb", tableSchema);
+                vs.Put("driver", Driver);
+                // Each table overwrites any existing file named after it in outDir.
+                Generator.WriteFile(this.GetOutFileName(name), vs.Invoke());
+                log.WriteLine(String.Format("Create {0}", name));
+                log.WriteLine(String.Format("\t{0}\\{1}{2}", this.outDir, name, extensionName));
+            }
+            log.WriteLine("Generate Done!");
+            LogInfo = log.ToString();
+            this.CloseLog(log);
+        }
+    }
+}
