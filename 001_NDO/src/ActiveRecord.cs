@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Xml;
 using System.Data.SqlClient; 
-using NDO.Common.Resources;
 using System.Reflection;
 using System.Collections;
 using System.Diagnostics;

@@ -9,7 +9,6 @@ using System.Text;
 using System.IO;
 using NDO.Provider;
 using NDO.Common;
-using NDO.Mapping;
 using NDO.Common.Log;
 #endregion usings
 

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using NDO.Provider;
-using NDO.Mapping;
 using NDO.Common.Log;
 using NDO.Common;
 

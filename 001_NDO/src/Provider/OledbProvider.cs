@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Text;
 using NDO.Common.Log;
-using NDO.Mapping;
 
 namespace NDO.Provider
 {
@@ -133,7 +132,7 @@ namespace NDO.Provider
 					type = OleDbType.Error;
 					break;
 				case "filetime" :
-					type = OleDbType.FileTime;
+					type = OleDbType.Filetime;
 					break;
 				case "guid" :
 					type = OleDbType.Guid;

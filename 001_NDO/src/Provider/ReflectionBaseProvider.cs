@@ -51,12 +51,12 @@ namespace NDO.Provider
 			//如果没有找到，尝试在Bin下手动加载
 			if(this.connectionType==null)
 			{
-				// This is reached only when no loaded assembly matched. Every file containing
+				// This is reached only when no loaded assembly matched. Every file ending in
 				// ".dll" in the base directory is loaded in turn until one matches.
 				string binPath=System.AppDomain.CurrentDomain.BaseDirectory;
 				foreach(string file in Directory.GetFiles(binPath))
 				{
-					if(file.ToLower().IndexOf(".dll")!=-1)
+					if(file.ToLower().EndsWith(".dll"))
 					{
 						Assembly asm=Assembly.LoadFile(file);
 						if(SearchProviderType(asm,providerAssemblyName

@@ -558,8 +558,8 @@ namespace NDO.Provider
             DbSchema ds = new DbSchema(connectionString);
             try
             {
-                NDO.Provider.INDOManager mgr = NDOManager.GetInstance(this);
-                NDO.Provider.IDbManager dbMgr = mgr;
+                NDO.INDOManager mgr = NDOManager.GetInstance(this);
+                NDO.IDbManager dbMgr = mgr;
                 // AutoClose is turned off so that one open connection serves every statement
                 // below. This includes the DeriveParameters calls in GetSPs, which need the
                 // connection open.

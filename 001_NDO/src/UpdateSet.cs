@@ -1,0 +1,46 @@
+using System;
+
+namespace NDO
+{
+	/// <summary>
+	/// UpdateSet 一个 SET 列: "column = @column," bound to ParamValue.
+	/// </summary>
+	public class UpdateSet : ICriteriaBase
+	{
+		private string tableName;
+		private string columnName;
+		private object paramValue;
+		private Query query;
+
+		public UpdateSet(string tableName, string columnName, object value)
+		{
+			this.tableName = tableName;
+			this.columnName = columnName;
+			this.paramValue = value;
+		}
+
+		public object ParamValue
+		{
+			get{return paramValue;}
+			set{paramValue = value;}
+		}
+
+		public Query Query
+		{
+			get{return query;}
+			set{query = value;}
+		}
+
+		/// <summary>
+		/// Ends with the comma that GenerateUpdateSql removes after the last column.
+		/// </summary>
+		public string SqlString
+		{
+			get
+			{
+				query.parameters.Add(columnName, paramValue);
+				return query.Quote(columnName) + " = " + query.Provider.NamedPrefix + columnName + ",";
+			}
+		}
+	}
+}
