@@ -316,6 +316,14 @@ namespace NDO.Provider
             SqlCommandBuilder.DeriveParameters(cmd);
         }
 
+        /// <summary>
+        /// SqlCommandBuilder puts the procedure's return value first, so a caller's values start at 1.
+        /// </summary>
+        public override int UserParametersStartIndex
+        {
+            get { return 1; }
+        }
+
         #endregion
 
         #region Database Type to sql data  type
