@@ -137,7 +137,7 @@ namespace NDO
 				string str = "(" + PrepareColumn() + " IN (";
 				if(selectSql != null && selectSql.Trim() != "")
 				{
-					str += selectSql +")";
+					str += selectSql +"))";
 				}
 				else if(selectQuery != null)
 				{
@@ -154,7 +154,7 @@ namespace NDO
 				{
 					foreach(object o in values)
 					{
-						str = AppendVal(ref str,o);
+						str = AppendVal(ref str,o) + ",";
 					}
 					str = str.Remove(str.Length - 1,1);
 					str += "))";

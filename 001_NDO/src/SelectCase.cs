@@ -126,9 +126,9 @@ namespace NDO
 			{
 				
 				Join jn;
-				foreach(System.Collections.DictionaryEntry de in query.Joins)
+				foreach(Join j in query.Joins)
 				{
-					jn = de.Value as Join;
+					jn = j;
 					if(this.tableName == jn.Table || this.tableName == jn.alias)
 					{
 						try

@@ -68,7 +68,7 @@ namespace NDO
                 condition.TableName = query.MainTable;
 
             condition.Query = this.query;
-            this.criterias.Add(Ex.Not(condition));
+            this.criterias.Add(Ex.And(Ex.Not(condition)));
             return this;
         }
         /// <summary>

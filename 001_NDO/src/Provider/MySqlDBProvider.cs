@@ -41,5 +41,18 @@ namespace NDO.Provider
 			get{ return false; }
 		}
 
+		/// <summary>
+		/// LAST_INSERT_ID() gives the AUTO_INCREMENT key of the insert just run on the connection.
+		/// </summary>
+		public override bool SupportsIdentitySelectInInsert
+		{
+			get{ return true; }
+		}
+
+		public override string IdentitySelectString
+		{
+			get{ return "SELECT LAST_INSERT_ID()"; }
+		}
+
 	}
 }

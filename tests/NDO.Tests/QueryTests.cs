@@ -1,0 +1,185 @@
+using System;
+using System.Data;
+using System.Linq;
+using NDO;
+using Xunit;
+
+namespace NDO.Tests
+{
+    public class QueryTests
+    {
+        private readonly INDOManager mgr = NDOManager.Instance;
+
+        public QueryTests()
+        {
+            Db.Exec("DROP TABLE IF EXISTS q_emp", "DROP TABLE IF EXISTS q_dept",
+                "CREATE TABLE q_dept (dept_id INT PRIMARY KEY, dname VARCHAR(20) NOT NULL)",
+                "CREATE TABLE q_emp (emp_id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(20) NOT NULL, age INT NULL, dept_id INT NULL, salary DECIMAL(10,2) NOT NULL DEFAULT 0)",
+                "INSERT INTO q_dept VALUES (1, 'dev'), (2, 'ops')",
+                "INSERT INTO q_emp (name, age, dept_id, salary) VALUES ('ann', 30, 1, 100), ('bob', 40, 1, 200), ('cid', NULL, 2, 300), ('dan', 50, NULL, 400)");
+        }
+
+        private static string[] Names(DataTable dt)
+        {
+            string[] names = new string[dt.Rows.Count];
+            for (int i = 0; i < names.Length; i++)
+                names[i] = dt.Rows[i]["name"].ToString();
+            return names;
+        }
+
+        private string[] NamesWhere(ICriteria criteria)
+        {
+            return Names(mgr.CreateQuery("q_emp").Where(criteria).Asc("emp_id").GetDataTable());
+        }
+
+        [Fact]
+        public void SelectColumnsWithAliasesFunctionsAndDistinct()
+        {
+            DataTable dt = mgr.CreateQuery("q_emp").SelectColumn("name")._("q_emp", "age", "years")
+                .Select(Ex.Column("q_emp", "salary", "pay")).Where("emp_id", 2).GetDataTable();
+            Assert.Equal("bob", dt.Rows[0]["name"]);
+            Assert.Equal(40, Convert.ToInt32(dt.Rows[0]["years"]));
+            Assert.Equal(200m, dt.Rows[0]["pay"]);
+
+            DataRow agg = mgr.CreateQuery("q_emp").Count("q_emp", "emp_id", "n").Sum("q_emp", "salary", "total")
+                .Avg("q_emp", "age", "mean").Min("q_emp", "age", "low").Max("q_emp", "age", "high").GetDataTable().Rows[0];
+            Assert.Equal(4L, Convert.ToInt64(agg["n"]));
+            Assert.Equal(1000m, agg["total"]);
+            Assert.Equal(40m, Convert.ToDecimal(agg["mean"]));
+            Assert.Equal(30, Convert.ToInt32(agg["low"]));
+            Assert.Equal(50, Convert.ToInt32(agg["high"]));
+
+            Assert.Equal(3, mgr.CreateQuery("q_emp").Distinct.SelectColumn("dept_id").GetDataTable().Rows.Count);
+            Assert.Equal(4L, Convert.ToInt64(mgr.CreateQuery("q_emp").Count("emp_id").GetScalar()));
+        }
+
+        [Fact]
+        public void WhereWithExCriteria()
+        {
+            Assert.Equal(new[] { "bob" }, NamesWhere(Ex.Equals("name", "bob")));
+            Assert.Equal(new[] { "ann", "cid", "dan" }, NamesWhere(Ex.NotEquals("name", "bob")));
+            Assert.Equal(new[] { "dan" }, NamesWhere(Ex.GreatThan("age", 40)));
+            Assert.Equal(new[] { "ann" }, NamesWhere(Ex.LessThan("age", 40)));
+            Assert.Equal(new[] { "bob" }, NamesWhere(Ex.Like("name", "b%")));
+            Assert.Equal(new[] { "ann", "cid" }, NamesWhere(Ex.In("emp_id", 1, 3)));
+            Assert.Equal(new[] { "ann", "cid" }, NamesWhere(Ex.In("name", new object[] { "ann", "cid" })));
+            Assert.Equal(new[] { "cid" }, NamesWhere(Ex.In("dept_id", "SELECT dept_id FROM q_dept WHERE dname = 'ops'")));
+            Query sub = mgr.CreateQuery("q_dept").SelectColumn("dept_id").Where("dname", "dev");
+            Assert.Equal(new[] { "ann", "bob" }, NamesWhere(Ex.In("dept_id", sub)));
+            Assert.Equal(new[] { "bob", "cid" }, NamesWhere(Ex.Between("salary", 150, 300)));
+            Assert.Equal(new[] { "ann", "dan" }, NamesWhere(Ex.Or("name", "ann", "dan")));
+            Assert.Equal(new[] { "ann", "dan" }, NamesWhere(Ex.Or("age", Op.LessThan, 35, Op.GreaterThan, 45)));
+            Assert.Equal(new[] { "bob", "dan" }, NamesWhere(Ex.Or(Ex.Equals("name", "bob"), Ex.GreatThan("salary", 350))));
+            Assert.Equal(new[] { "ann", "bob", "dan" }, NamesWhere(Ex.Not(Ex.Equals("name", "cid"))));
+
+            Query q = mgr.CreateQuery("q_emp");
+            Where w = q.NewWhere("dept_id", 1).And("age", Op.GreaterOrEquals, 35);
+            Assert.Equal(new[] { "bob" }, Names(w.GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "ann" }, Names(q.NewWhere("dept_id", 1).Not(Ex.Equals("name", "bob")).GetDataTable()));
+        }
+
+        [Fact]
+        public void ConditionExpressions()
+        {
+            Query q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "bob" }, Names(q.Where(q.NewCondition("name") == "bob").GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "ann", "bob" }, Names(q.Where((q.NewCondition("age") <= 40) & (q.NewCondition("dept_id") == 1)).Asc("emp_id").GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "ann", "dan" }, Names(q.Where((q.NewCondition("age") > 45) | (q.NewCondition("name") == "ann")).Asc("emp_id").GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "cid" }, Names(q.Where(q.NewCondition("name").Like("c%")).GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "bob", "dan" }, Names(q.Where(q.NewCondition("emp_id").In(2, 4)).Asc("emp_id").GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "ann", "bob" }, Names(q.Where(q.NewCondition("salary").Between(100, 200)).Asc("emp_id").GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "cid" }, Names(q.Where(q.NewCondition("age").IsNull()).GetDataTable()));
+        }
+
+        [Fact]
+        public void FilterWithParameters()
+        {
+            Query q = mgr.CreateQuery("q_emp").Filter("age > @age AND salary < @pay").AddParam("age", 35).AddParam("pay", 450);
+            Assert.Equal(new[] { "bob", "dan" }, Names(q.Asc("emp_id").GetDataTable()));
+            Assert.Equal(1L, mgr.CreateQuery("q_emp").Filter("name = @n").AddParam("n", "cid").Count());
+        }
+
+        [Fact]
+        public void JoinsGroupsOrdersAndCase()
+        {
+            Query q = mgr.CreateQuery("q_emp", "e");
+            q.InnerJoin("q_dept").As("d").On("dept_id", "dept_id");
+            DataTable dt = q.Select("e.name", "d.dname").Where(Ex.Equals("d", "dname", "ops")).GetDataTable();
+            Assert.Equal("cid", dt.Rows[0]["name"]);
+            Assert.Single(dt.Rows);
+
+            q = mgr.CreateQuery("q_emp");
+            q.LeftJoin("q_dept").On("dept_id", "dept_id");
+            dt = q.Select("q_emp.name", "q_dept.dname").Desc("q_emp.emp_id").GetDataTable();
+            Assert.Equal(4, dt.Rows.Count);
+            Assert.Equal(DBNull.Value, dt.Rows[0]["dname"]);
+
+            Query full = mgr.CreateQuery("q_emp");
+            full.FullJoin("q_dept").On("dept_id", "dept_id");
+            Assert.Contains("FULL JOIN `q_dept` ON `q_emp`.`dept_id` = `q_dept`.`dept_id`", full.GenerateSelectSql());
+
+            dt = mgr.CreateQuery("q_emp").SelectColumn("dept_id").Count("q_emp", "emp_id", "n").GroupBy("dept_id").Asc("dept_id").GetDataTable();
+            Assert.Equal(3, dt.Rows.Count);
+            Assert.Equal(2L, Convert.ToInt64(dt.Rows[1]["n"]));
+
+            q = mgr.CreateQuery("q_emp");
+            q.Select("name", q.Case("dept_id").When(1).Then(10).When(2).Then(20).Else(0).End().As("team"));
+            dt = q.Asc("emp_id").GetDataTable();
+            Assert.Equal(new[] { 10, 10, 20, 0 }, new[] { dt.Rows[0]["team"], dt.Rows[1]["team"], dt.Rows[2]["team"], dt.Rows[3]["team"] }.Select(Convert.ToInt32));
+
+            q = mgr.CreateQuery("q_emp");
+            q.InnerJoin("q_dept").On("dept_id", "dept_id");
+            q.Select("q_emp.name", q.Case("q_dept.dname").When("dev").Then(1).Else(0).End().As("is_dev"));
+            dt = q.Desc("q_emp.emp_id").GetDataTable();
+            Assert.Equal(0, Convert.ToInt32(dt.Rows[0]["is_dev"]));
+        }
+
+        [Fact]
+        public void ReadersDataSetsScalarsAndPages()
+        {
+            using (IDataReader dr = mgr.CreateQuery("q_emp").Where("name", "dan").GetReader())
+            {
+                Assert.True(dr.Read());
+                Assert.Equal(400m, dr["salary"]);
+            }
+            Assert.Equal(4, mgr.CreateQuery("q_emp").GetDataSet().Tables[0].Rows.Count);
+            Assert.Equal("ann", mgr.CreateQuery("q_emp").SelectColumn("name").Where("emp_id", 1).GetScalar());
+
+            Assert.Equal(new[] { "cid", "dan" }, Names(mgr.CreateQuery("q_emp").GetDataTable(1, 2)));
+            using (IDataReader dr = mgr.CreateQuery("q_emp").Where(Ex.GreatThan("salary", 100)).GetReader(0, 2))
+            {
+                Assert.True(dr.Read());
+                Assert.Equal("bob", dr["name"]);
+                Assert.True(dr.Read());
+                Assert.False(dr.Read());
+            }
+        }
+
+        [Fact]
+        public void InsertUpdateDeleteAndCount()
+        {
+            Query q = mgr.CreateQuery("q_dept");
+            Assert.Equal(1, q.Columns("dept_id", "dname").Values(5, "qa").Insert());
+            Assert.Equal(1, q.Values(6, "hr").Insert());
+            Assert.Equal(1, mgr.CreateQuery("q_dept").Select(mgr.CreateQuery("q_emp").Select("emp_id", "name").Where("name", "dan")).Insert());
+            Assert.Equal(1L, mgr.CreateQuery("q_dept").Where("dname", "dan").Count());
+
+            Assert.Equal(2, mgr.CreateQuery("q_emp").Set("salary", 999).Set("age", 20).Where("dept_id", 1).Update());
+            Assert.Equal(2L, mgr.CreateQuery("q_emp").Where("salary", 999).Count());
+            Assert.Throws<ActiveRecordException>(() => mgr.CreateQuery("q_emp").Set("nothing", 1));
+
+            Assert.Equal(1, mgr.CreateQuery("q_dept").Where("dname", "qa").Delete());
+            Assert.Equal(1, mgr.CreateQuery("q_dept").Delete(6));
+            Assert.Equal(3L, mgr.CreateQuery("q_dept").Count());
+            Assert.Equal(4, mgr.CreateQuery("q_emp").DeleteAll());
+            Assert.Equal(0L, mgr.CreateQuery("q_emp").Count());
+        }
+    }
+}
