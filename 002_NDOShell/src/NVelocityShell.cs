@@ -6,7 +6,6 @@ namespace NDO.Shell
 	using NDO.Common.Log;
 	using NVelocity;
 	using NVelocity.App;
-	using NVelocity.Runtime;
 
 	public class NVelocityShell
 	{
