@@ -65,7 +65,7 @@ namespace NDO.Tools
         /// Emits a private backing field whose name is the column name with a lower-case first
         /// letter, matching the field Property reads and writes.
         /// </summary>
-        public string Field(BaseColumnSchema col)
+        public string Field(TableSchema.ColumnSchema col)
         {
             return string.Format("private {0} {1};", DbTypeToCS(col.DbType), LowerNameForFirstCharacter(col.Name));
         }
@@ -74,7 +74,7 @@ namespace NDO.Tools
         /// Virtual so derived helpers can emit a different property body; the tabs and newlines
         /// assume the property sits two indent levels deep in the template.
         /// </summary>
-        public virtual string Property(BaseColumnSchema col)
+        public virtual string Property(TableSchema.ColumnSchema col)
         {
             StringBuilder stb = new StringBuilder();
             stb.AppendFormat("public {0} {1}", DbTypeToCS(col.DbType), UpperNameForFirstCharacter(col.Name))
@@ -86,7 +86,7 @@ namespace NDO.Tools
         /// <summary>
         /// Falls back to a generated description when the column has no comment or only whitespace.
         /// </summary>
-        public string PropComment(BaseColumnSchema col)
+        public string PropComment(TableSchema.ColumnSchema col)
         {
             if (col.Comment == null || col.Comment.Trim() == "")
             {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using NDO.Configuration;
-using NDO.Driver;
 
 namespace NDO.Tools
 {
@@ -11,8 +10,8 @@ namespace NDO.Tools
     /// </summary>
     public abstract class Generator
     {
-        public static readonly string TemplatePath = "Templates\\";
-        public static readonly string ComponengPath = "Templates\\Components\\";
+        public static readonly string TemplatePath = "Templates" + Path.DirectorySeparatorChar;
+        public static readonly string ComponengPath = Path.Combine("Templates", "Components") + Path.DirectorySeparatorChar;
         private static readonly object objLock = new object();
 
         /// <summary>
@@ -60,7 +59,7 @@ namespace NDO.Tools
                     // Init runs before Driver and outLanguage are set, so Init must not rely on
                     // either.
                     gener.Init(providerConfig[providerName]);
-                    gener.Driver = NDOManager.Config().Driver;
+                    gener.Driver = NDO.Provider.DBProvider.Instance;
                     gener.outLanguage = providerConfig[providerName]["outLanguage"];
                     // A missing or blank outLanguage defaults to "CSHARP"; any other value is
                     // stored upper-cased and trimmed, e.g. " java " becomes "JAVA".
@@ -91,7 +90,7 @@ namespace NDO.Tools
             }
         }
 
-        public DBDriver Driver = null;
+        public NDO.Provider.DBProvider Driver = null;
         public string LogInfo;
         private string outLanguage;
         public string OutLanguage
@@ -115,7 +114,7 @@ namespace NDO.Tools
         /// <summary>
         /// 初始化
         /// </summary>
-        public abstract void Init(Provider p);
+        public abstract void Init(NDO.Configuration.Provider p);
 
         /// <summary>
         /// 依据条件新建一个目录

@@ -71,7 +71,7 @@ namespace NDO.Tools
         /// <summary>
         /// Emits a getter returning the field that Field declares, with the lower-case column name.
         /// </summary>
-        public string Getter(BaseColumnSchema col)
+        public string Getter(TableSchema.ColumnSchema col)
         {
             using (StringWriter stb = new StringWriter())
             {
@@ -95,13 +95,13 @@ namespace NDO.Tools
         /// The setter parameter shares the field's name, so the body assigns through this to reach
         /// the field.
         /// </summary>
-        public string Setter(BaseColumnSchema col)
+        public string Setter(TableSchema.ColumnSchema col)
         {
             using (StringWriter stb = new StringWriter())
             {
                 stb.WriteLine("public void {1}({0} {2})",DbTypeToJava(col.DbType), Setter(col.Name), LowerNameForFirstCharacter(col.Name));
                 stb.WriteLine("\t{");
-                stb.WriteLine("\t\this.{0} = {0};", LowerNameForFirstCharacter(col.Name));
+                stb.WriteLine("\t\tthis.{0} = {0};", LowerNameForFirstCharacter(col.Name));
                 stb.WriteLine("\t}");
                 return stb.ToString();
             }
@@ -110,7 +110,7 @@ namespace NDO.Tools
         /// <summary>
         /// Declares the Java backing field that Getter and Setter use.
         /// </summary>
-        public string Field(BaseColumnSchema col)
+        public string Field(TableSchema.ColumnSchema col)
         {
             return string.Format("private {0} {1};", DbTypeToJava(col.DbType), LowerNameForFirstCharacter(col.Name));
         }

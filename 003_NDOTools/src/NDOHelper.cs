@@ -9,18 +9,18 @@ namespace NDO.Tools
     /// </summary>
     public class NDOHelper : CSHelper
     {
-        public string ARProperty(BaseColumnSchema col)
+        public string ARProperty(TableSchema.ColumnSchema col)
         {
             using (StringWriter stb = new StringWriter())
             {
                 stb.WriteLine("public {0} {1}", DbTypeToCS(col.DbType), UpperNameForFirstCharacter(col.Name));
                 stb.WriteLine("\t\t{");
 
-                // Identity columns read through settings.GetInt32, so the generated getter returns
+                // Identity columns read through Convert.ToInt32, so the generated getter returns
                 // an int whatever DbType maps to.
-                if (col is ColumnSchema && (col as ColumnSchema).IsIndentity)
+                if (col is TableSchema.ColumnSchema && (col as TableSchema.ColumnSchema).IsIndentity)
                 {
-                    stb.WriteLine("\t\t\tget { return settings.GetInt32(\"" + col.Name + "\"); }");
+                    stb.WriteLine("\t\t\tget { return System.Convert.ToInt32(this[\"" + col.Name + "\"]); }");
                 }
                 else
                 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using NDO.Shell;
 using NDO.Common;
-using NDO.Driver;
 using NDO.Configuration;
 
 namespace NDO.Tools
@@ -50,9 +49,9 @@ namespace NDO.Tools
         //获取输出文件名
         public string GetOutFileName(string modelName)
         {
-            // Joins with a backslash, so the path assumes Windows separators: outDir "Out", model
-            // "User", ".cs" gives "Out\User.cs".
-            return outDir + "\\" + modelName + extensionName;
+            // Joins with the platform's separator: outDir "Out", model "User", ".cs" gives
+            // "Out/User.cs" here ("Out\User.cs" on Windows).
+            return Path.Combine(outDir, modelName + extensionName);
         }
 
         //获取一个String log信息
@@ -102,7 +101,7 @@ namespace NDO.Tools
         }
 
         private NVelocityShell vs = null;
-        public override void Init(Provider p)
+        public override void Init(NDO.Configuration.Provider p)
         {
             // The template path is relative to TemplatePath.
             templateName = Generator.TemplatePath + p["templateName"];
@@ -127,7 +126,7 @@ namespace NDO.Tools
             // Names not in the table list are treated as views.
             foreach (string name in tbNames)
             {
-                if (Driver.DbSchema.TableList.Contains(name))
+                if (Array.IndexOf(Driver.GetTableList(), name) != -1)
                 {
                     list.Add(Driver.GetTableSchema(name));
                 }
@@ -138,7 +137,9 @@ namespace NDO.Tools
                 log.WriteLine("Generate " + name);
             }
             // The preview template receives the whole list as "tbs", while Generate gives one
-            // schema per run as "tb"; a template serves only one of these modes.
+            // schema per run as "tb"; each removes the other's value, so one template can serve
+            // both modes.
+            vs.Remove("tb");
             vs.Put("driver", Driver);
             vs.Put("tbs", list);
             vs.Put("helper", Helper);
@@ -160,7 +161,7 @@ namespace NDO.Tools
                 this.CloseLog(log);
                 return;
             }
-            BasicTableSchema tableSchema = null;
+            object tableSchema = null;
             log.WriteLine("Generating Code .......");
 
             foreach (string name in tbNames)
@@ -168,7 +169,7 @@ namespace NDO.Tools
                 // The schema is first read as a table for every name, views included, before the
                 // branch below chooses the table or view read.
                 tableSchema=Driver.GetTableSchema(name);
-                if (base.Driver.DbSchema.TableList.Contains(name))
+                if (Array.IndexOf(base.Driver.GetTableList(), name) != -1)
                 {
                     tableSchema = Driver.GetTableSchema(name);
                 }
@@ -178,13 +179,14 @@ namespace NDO.Tools
                 }
                 // The same shell is reused, so values put for the previous table stay until
                 // overwritten here.
+                vs.Remove("tbs");
                 vs.Put("helper", Helper);
                 vs.Put("tb", tableSchema);
                 vs.Put("driver", Driver);
                 // Each table overwrites any existing file named after it in outDir.
                 Generator.WriteFile(this.GetOutFileName(name), vs.Invoke());
                 log.WriteLine(String.Format("Create {0}", name));
-                log.WriteLine(String.Format("\t{0}\\{1}{2}", this.outDir, name, extensionName));
+                log.WriteLine("\t" + this.GetOutFileName(name));
             }
             log.WriteLine("Generate Done!");
             LogInfo = log.ToString();
