@@ -105,7 +105,7 @@ namespace Microsoft.VisualBasic.Vsa
         }
 
         /// <summary>
-        /// The VB name of a loaded type, whose assembly becomes a reference.
+        /// The VB name of a loaded type, whose assembly and its base types' become references.
         /// </summary>
         private static string TypeName(Dictionary<string, MetadataReference> refs, string typeString)
         {
@@ -114,7 +114,8 @@ namespace Microsoft.VisualBasic.Vsa
                 Type t = asm.GetType(typeString);
                 if (t != null)
                 {
-                    AddReference(refs, asm.Location);
+                    for (; t != null; t = t.BaseType)
+                        AddReference(refs, t.Assembly.Location);
                     break;
                 }
             }
