@@ -24,6 +24,30 @@ namespace NDO.Tests
             Assert.True(mgr.IsOpen());
             mgr.Close();
             Assert.False(mgr.IsOpen());
+            mgr.CommandTimeout = 0;
+            Assert.Throws<ArgumentException>(() => mgr.CommandTimeout = -1);
+            mgr.CommandTimeout = 30;
+        }
+
+        [Fact]
+        public void GetInstanceUsesTheGivenConnectionString()
+        {
+            try
+            {
+                INDOManager wrong = NDOManager.GetInstance(Db.ConnectionString.Replace("Pwd=ndo", "Pwd=wrong"));
+                Assert.IsType<MySqlDBProvider>(wrong.DBProvider);
+                Assert.Same(wrong, NDOManager.Instance);
+                Assert.Throws<DataAccessException>(() => wrong.Open());
+
+                DBProvider provider = DBProvider.GetInstance(Db.ConnectionString);
+                INDOManager mgr = NDOManager.GetInstance(provider);
+                Assert.Same(provider, mgr.DBProvider);
+                Assert.Equal(1L, Convert.ToInt64(mgr.CreateStatement("SELECT 1").GetScalar()));
+            }
+            finally
+            {
+                NDOManager.GetInstance(Db.ConnectionString);
+            }
         }
 
         [Fact]

@@ -133,13 +133,14 @@ namespace NDO.Provider
 		{
 			if (conn == null) 
 			{
-				// The connection string is copied onto the template only once, so each clone
-				// carries the first provider's string.
 				conn = Activator.CreateInstance(this.ConnectionType) as IDbConnection;
 				conn.ConnectionString = this.ConnectionString;
 			}
-			// Each call returns a clone, so callers never share the template instance itself.
-			return (conn as ICloneable).Clone() as IDbConnection;
+			// Each call returns a clone, so callers never share the template instance itself. The
+			// template is shared by every provider, so each clone takes this provider's string.
+			IDbConnection clone = (conn as ICloneable).Clone() as IDbConnection;
+			clone.ConnectionString = this.ConnectionString;
+			return clone;
 		}
 
 		/// <summary>
