@@ -8,14 +8,13 @@ namespace NDO
 	/// </summary>
 	public class FilterParser
 	{
-		private TableSchema table;
-		private DBProvider provider;
 		private string filter = "";
 
+		/// <summary>
+		/// The filter is SQL as written, so neither the table nor the provider is needed to parse it.
+		/// </summary>
 		public FilterParser(TableSchema table, DBProvider provider)
 		{
-			this.table = table;
-			this.provider = provider;
 		}
 
 		public string Filter
