@@ -179,9 +179,9 @@ namespace NDO
 
         private string GetUpdateSql()
         {
-            // Only set fields go into SET. A required column that is not set, has no default, and
-            // is neither key nor identity stops the update with ColumnValueNullException before
-            // anything runs.
+            // Only set fields go into SET. A required column that the record holds no value for,
+            // has no default, and is neither key nor identity stops the update with
+            // ColumnValueNullException before anything runs; a loaded value counts as held.
             System.Text.StringBuilder stbSQL = new System.Text.StringBuilder("UPDATE ").Append(Quote(tableName)).Append(" SET ");
 
             object colValue = null;
@@ -193,7 +193,7 @@ namespace NDO
 
                 if (!AR.dirtyColumnSettings.Contains(value.Name))
                 {
-                    if ((!value.IsNullable) && (value.DefualtValue == null) && !value.IsPK && !value.IsIndentity)
+                    if ((!value.IsNullable) && (value.DefualtValue == null) && !value.IsPK && !value.IsIndentity && AR.GetValue(value.Name) == null)
                         throw new ColumnValueNullException(value.Name + " 不允许为空!");
                 }
                 else

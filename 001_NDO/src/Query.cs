@@ -801,6 +801,10 @@ namespace NDO
             this.values = null;
             this.insertColumns = null;
             this.setts.Clear();
+            this.conditon = null;
+            this.distinct = false;
+            this.groupBy = null;
+            this.select = null;
         }
         /// <summary>
         /// Shared path for insert, update and delete. It sets the text, binds parameters, runs it
@@ -841,6 +845,8 @@ namespace NDO
             // they are bound when the insert runs.
             if (this.select != null)
             {
+                if (this.insertColumns != null)
+                    insert.Append(" (").Append(insertColumns.SqlString).Append(")");
                 insert.Append(Environment.NewLine)
                     .Append(select.GenerateSelectSql());
                 if (select.parameters.Count > 0)
@@ -1183,9 +1189,8 @@ namespace NDO
         /// <returns></returns>
         public DataSet GetDataSet()
         {
-            // This overload hands the SQL text directly to the statement. The query's own
-            // parameter dictionary is not copied into stmt.Parameters here.
-            DataSet ds = stmt.GetDataSet(this.GenerateSelectSql());
+            this.PrepareSelectSql();
+            DataSet ds = stmt.GetDataSet();
             this.Clear();
             return ds;
         }
@@ -1217,23 +1222,11 @@ namespace NDO
         /// <returns></returns>
         public long Count()
         {
-            // Record count built independently of GenerateSelectSql. Only the filter or the Where
-            // object is applied; joins, Conditions and grouping are not.
-            StringBuilder sql = new StringBuilder("SELECT COUNT(*) FROM ").Append(this.Quote(tableName));
-            if (filterParser.Filter != null && filterParser.Filter.Trim() != "")
-            {
-                sql.Append(Environment.NewLine).Append("WHERE").Append(Cons.NewLineTab).Append(this.FilterExpression);
-                // Filter text is written with "@" tokens, so it is converted to the provider
-                // prefix here. Where SQL is used as is.
-                stmt.CommandText = this.ValidateParamToken(sql.ToString());
-            }
-            else if (this.where != null)
-            {
-                sql.Append(Environment.NewLine).Append("WHERE").Append(Cons.NewLineTab).Append(this.where.SqlString);
-                stmt.CommandText = sql.ToString();
-            }
-            else
-                stmt.CommandText = sql.ToString();
+            // Record count built independently of GenerateSelectSql. The filter, the Where or the
+            // Condition is applied as the select applies it; joins and grouping are not.
+            StringBuilder sql = new StringBuilder("SELECT COUNT(*) FROM ").Append(this.Quote(tableName)).Append(Environment.NewLine);
+            this.ParseWhere(ref sql, "WHERE");
+            stmt.CommandText = sql.ToString();
 
 
             Debug.WriteLine("");

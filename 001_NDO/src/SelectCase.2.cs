@@ -46,26 +46,15 @@ namespace NDO
             {
                 throw new FormatException("至少需要一个WHEN 或ELSE！");
             }
-            // The quoting choice follows the CASE column's type, not the type of the value, so a
-            // numeric value on a string column is still quoted.
-            switch (cs.col.DbType)
-            {
-                case DbType.AnsiString:
-                case DbType.String:
-                case DbType.Date:
-                case DbType.DateTime:
-                case DbType.Time:
-                case DbType.AnsiStringFixedLength:
-                case DbType.StringFixedLength:
-                    // Doubling single quotes keeps a value such as O'Brien a single literal:
-                    // 'O''Brien'.
-                    cs.sb.Append(" THEN '").Append(Convert.ToString(val).Replace("'", "''")).Append("'");
-                    break;
-                default:
-                    // Non-text values go in unquoted, using their ToString form.
-                    cs.sb.Append(" THEN ").Append(val);
-                    break;
-            }
+            // The result is a value of its own, so the quoting follows the value's type, not the
+            // CASE column's: text and dates are quoted, numbers go in as they are.
+            if (val is string || val is char || val is DateTime)
+                // Doubling single quotes keeps a value such as O'Brien a single literal:
+                // 'O''Brien'.
+                cs.sb.Append(" THEN '").Append(Convert.ToString(val).Replace("'", "''")).Append("'");
+            else
+                // Non-text values go in unquoted, using their ToString form.
+                cs.sb.Append(" THEN ").Append(val);
             // WHEN wins over ELSE: if both were set, the ELSE on this object is never written.
             if (when != null)
                 this.when.Parse();
@@ -97,21 +86,11 @@ namespace NDO
         {
 
             cs.sb.Append(Cons.NewLineTab2);
-            switch (cs.col.DbType)
-            {
-                case DbType.AnsiString:
-                case DbType.String:
-                case DbType.Date:
-                case DbType.DateTime:
-                case DbType.Time:
-                case DbType.AnsiStringFixedLength:
-                case DbType.StringFixedLength:
-                    cs.sb.Append("ELSE '").Append(Convert.ToString(val).Replace("'", "''")).Append("'");
-                    break;
-                default:
-                    cs.sb.Append("ELSE ").Append(val);
-                    break;
-            }
+            // Quoted by the value's own type, as in CaseThen.
+            if (val is string || val is char || val is DateTime)
+                cs.sb.Append("ELSE '").Append(Convert.ToString(val).Replace("'", "''")).Append("'");
+            else
+                cs.sb.Append("ELSE ").Append(val);
             cs.sb.Append(Cons.NewLineTab2).Append("END ");
         }
     }

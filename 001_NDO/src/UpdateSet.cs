@@ -3,7 +3,9 @@ using System;
 namespace NDO
 {
 	/// <summary>
-	/// UpdateSet 一个 SET 列: "column = @column," bound to ParamValue.
+	/// UpdateSet 一个 SET 列: "column = @__n," bound to ParamValue. The parameter is named by its
+	/// place in the query's parameters, not after the column, so that no criterion's parameter
+	/// (named after its column) equals it, contains it or is contained in it.
 	/// </summary>
 	public class UpdateSet : ICriteriaBase
 	{
@@ -38,8 +40,9 @@ namespace NDO
 		{
 			get
 			{
-				query.parameters.Add(columnName, paramValue);
-				return query.Quote(columnName) + " = " + query.Provider.NamedPrefix + columnName + ",";
+				string name = "__" + query.parameters.Count;
+				query.parameters.Add(name, paramValue);
+				return query.Quote(columnName) + " = " + query.Provider.NamedPrefix + name + ",";
 			}
 		}
 	}

@@ -53,6 +53,18 @@ namespace NDO.Tests
         }
 
         [Fact]
+        public void LoadedRecordUpdatesOneColumn()
+        {
+            new ar_book { Title = "Emma" }.Save();
+            ActiveRecord loaded = new ActiveRecord("ar_book");
+            loaded.LoadByKey(1);
+            loaded["pages"] = 7;
+            Assert.Equal(1, loaded.Save());
+            Assert.Equal(7, Convert.ToInt32(Db.Scalar("SELECT pages FROM ar_book WHERE id = 1")));
+            Assert.Equal("Emma", Db.Scalar("SELECT title FROM ar_book WHERE id = 1"));
+        }
+
+        [Fact]
         public void SubclassFindsCountsAndDeletes()
         {
             foreach (string title in new[] { "a", "b", "c", "d", "e" })

@@ -99,6 +99,26 @@ namespace NDO.Tests
         }
 
         [Fact]
+        public void CountAppliesACondition()
+        {
+            Query q = mgr.CreateQuery("q_emp");
+            Assert.Equal(2L, q.Where(q.NewCondition("age") > 35).Count());
+        }
+
+        [Fact]
+        public void ClearDropsConditionDistinctGroupAndInsertSelect()
+        {
+            Query q = mgr.CreateQuery("q_emp");
+            Assert.Equal(2, q.Distinct.SelectColumn("dept_id").GroupBy("dept_id").Where(q.NewCondition("age") > 35).GetDataTable().Rows.Count);
+            Assert.Equal(new[] { "ann", "bob", "cid", "dan" }, Names(q.Asc("emp_id").GetDataTable()));
+
+            Query d = mgr.CreateQuery("q_dept");
+            d.Select(mgr.CreateQuery("q_emp").Select("emp_id", "name").Where("name", "dan")).Insert();
+            Assert.Equal(1, d.Columns("dept_id", "dname").Values(7, "hr").Insert());
+            Assert.Equal("hr", Db.Scalar("SELECT dname FROM q_dept WHERE dept_id = 7"));
+        }
+
+        [Fact]
         public void FilterWithParameters()
         {
             Query q = mgr.CreateQuery("q_emp").Filter("age > @age AND salary < @pay").AddParam("age", 35).AddParam("pay", 450);
@@ -142,6 +162,23 @@ namespace NDO.Tests
         }
 
         [Fact]
+        public void CaseResultsAreQuotedByTheirOwnType()
+        {
+            Query q = mgr.CreateQuery("q_emp");
+            q.Select("name", q.Case("dept_id").When(1).Then("it's dev").Else("other").End().As("team"));
+            DataTable dt = q.Asc("emp_id").GetDataTable();
+            Assert.Equal("it's dev", dt.Rows[0]["team"]);
+            Assert.Equal("other", dt.Rows[3]["team"]);
+        }
+
+        [Fact]
+        public void DataSetBindsTheWhere()
+        {
+            DataTable dt = mgr.CreateQuery("q_emp").Where(Ex.GreatThan("age", 35)).GetDataSet().Tables[0];
+            Assert.Equal(new[] { "bob", "dan" }, Names(dt));
+        }
+
+        [Fact]
         public void ReadersDataSetsScalarsAndPages()
         {
             using (IDataReader dr = mgr.CreateQuery("q_emp").Where("name", "dan").GetReader())
@@ -180,6 +217,21 @@ namespace NDO.Tests
             Assert.Equal(3L, mgr.CreateQuery("q_dept").Count());
             Assert.Equal(4, mgr.CreateQuery("q_emp").DeleteAll());
             Assert.Equal(0L, mgr.CreateQuery("q_emp").Count());
+        }
+
+        [Fact]
+        public void InsertSelectWritesItsColumns()
+        {
+            Query copy = mgr.CreateQuery("q_emp").Select(mgr.CreateQuery("q_emp").Select("name", "salary").Where("name", "ann"));
+            Assert.Equal(1, copy.Columns("name", "salary").Insert());
+            Assert.Equal(2L, Convert.ToInt64(Db.Scalar("SELECT COUNT(*) FROM q_emp WHERE name = 'ann' AND salary = 100")));
+        }
+
+        [Fact]
+        public void SetAndWhereOnTheSameColumn()
+        {
+            Assert.Equal(1, mgr.CreateQuery("q_emp").Set("age", 99).Where("age", 30).Update());
+            Assert.Equal(99, Convert.ToInt32(Db.Scalar("SELECT age FROM q_emp WHERE name = 'ann'")));
         }
     }
 }
