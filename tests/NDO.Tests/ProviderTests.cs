@@ -58,6 +58,15 @@ namespace NDO.Tests
         }
 
         [Fact]
+        public void SqlServerVarcharKeepsItsLength()
+        {
+            SqlDBProvider sql = new SqlDBProvider();
+            IStatement stmt = new Statement(new DbManager(sql), "UPDATE t SET v = @v");
+            sql.GenerateParameter(stmt, Column("v", "varchar", DbType.String, 50), "x");
+            Assert.Equal(50, ((NDOParameter)stmt.Parameters["v"]).Size);
+        }
+
+        [Fact]
         public void OleDbAndOdbcMarkParametersByPosition()
         {
             OledbProvider oledb = new OledbProvider();

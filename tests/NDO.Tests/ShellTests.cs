@@ -30,13 +30,17 @@ namespace NDO.Tests
         /// </summary>
         public static string[] CompileErrors(params string[] sources)
         {
+            return Compile(sources).GetDiagnostics().Where(d => d.Severity == DiagnosticSeverity.Error).Select(d => d.ToString()).ToArray();
+        }
+
+        private static CSharpCompilation Compile(params string[] sources)
+        {
             string runtime = Path.GetDirectoryName(typeof(object).Assembly.Location);
             var refs = Directory.GetFiles(runtime, "System*.dll").Concat(new[] { typeof(NDO.ActiveRecord).Assembly.Location, Path.Combine(runtime, "netstandard.dll") })
                 .Where(f => { try { AssemblyName.GetAssemblyName(f); return true; } catch { return false; } })
                 .Select(f => MetadataReference.CreateFromFile(f));
-            var compilation = CSharpCompilation.Create("generated", sources.Select(s => CSharpSyntaxTree.ParseText(s)), refs,
+            return CSharpCompilation.Create("generated", sources.Select(s => CSharpSyntaxTree.ParseText(s)), refs,
                 new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
-            return compilation.GetDiagnostics().Where(d => d.Severity == DiagnosticSeverity.Error).Select(d => d.ToString()).ToArray();
         }
 
         [Fact]
@@ -82,6 +86,24 @@ namespace NDO.Tests
             Assert.Contains("public long Tag_id", two);
             Assert.Contains("public string Label", two);
             Assert.Equal(new string[0], CompileErrors(one, two));
+        }
+
+        [Fact]
+        public void ARBuilderEntitiesReadTheirIdentityKeyAfterSave()
+        {
+            Db.Exec("DROP TABLE IF EXISTS ab_key", "CREATE TABLE ab_key (id INT AUTO_INCREMENT PRIMARY KEY, title VARCHAR(40) NOT NULL)");
+            ARBuilder builder = new ARBuilder();
+            int expected = 0;
+            foreach (string source in new[] { builder.Create("ab_key", "Gen.Key", "Item"), builder.Create(new[] { "ab_key" }, "Gen.Keys") })
+            {
+                MemoryStream dll = new MemoryStream();
+                Assert.True(Compile(source).Emit(dll).Success);
+                Type type = Assembly.Load(dll.ToArray()).GetTypes().Single(t => t.IsSubclassOf(typeof(NDO.ActiveRecord)));
+                NDO.ActiveRecord item = (NDO.ActiveRecord)Activator.CreateInstance(type);
+                item["title"] = "t";
+                item.Save();
+                Assert.Equal(++expected, type.GetProperty("Id").GetValue(item));
+            }
         }
 
         [Fact]

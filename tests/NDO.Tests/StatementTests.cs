@@ -51,6 +51,27 @@ namespace NDO.Tests
         }
 
         [Fact]
+        public void UntypedParametersTakeTheirValuesTypes()
+        {
+            Db.Exec("DROP TABLE IF EXISTS st_kinds", "CREATE TABLE st_kinds (id INT, at DATETIME, flag TINYINT(1), data VARBINARY(8))");
+            foreach (bool cache in new bool[] { true, false })
+            {
+                mgr.IsEnableParamCache = cache;
+                mgr.CreateStatement("INSERT INTO st_kinds VALUES (@id, @at, @flag, @data)").MakeInParam("id", cache ? 1 : 2)
+                    .MakeInParam("at", new DateTime(2023, 1, 2, 3, 4, 5)).MakeInParam("flag", true).MakeInParam("data", new byte[] { 1, 2, 255 }).Update();
+            }
+            mgr.IsEnableParamCache = true;
+            DataTable dt = mgr.CreateStatement("SELECT * FROM st_kinds ORDER BY id").GetDataTable();
+            foreach (DataRow row in dt.Rows)
+            {
+                Assert.Equal(new DateTime(2023, 1, 2, 3, 4, 5), row["at"]);
+                Assert.True(Convert.ToBoolean(row["flag"]));
+                Assert.Equal(new byte[] { 1, 2, 255 }, row["data"]);
+            }
+            Assert.Equal(2, dt.Rows.Count);
+        }
+
+        [Fact]
         public void DataSetsTablesViewsAndFills()
         {
             IStatement stmt = mgr.CreateStatement("SELECT * FROM st_person ORDER BY id");

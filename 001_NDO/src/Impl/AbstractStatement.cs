@@ -328,7 +328,12 @@ namespace NDO.Impl
 						commandParameters[ i ].Value = ( ( NDOParameter ) parameterValues[ i ] ).Value ;
 				}
 				else
+				{
+					// A parameter made from its name alone takes its type from its value, as a
+					// new one does; a cached parameter's clone would keep the type it had.
+					if ( commandParameters[ i ] is DbParameter ) ( ( DbParameter ) commandParameters[ i ] ).ResetDbType( ) ;
 					commandParameters[ i ].Value = parameterValues[ i ] ;
+				}
 			}
 		}
 

@@ -123,7 +123,6 @@ namespace NDO.Provider
 		private static IDbConnection conn=null;
 		private static IDbCommand cmd=null;
 		private static IDbDataAdapter adp=null;
-		private static IDataParameter param=null;
 
 		/// <summary>
 		/// 创建连接
@@ -166,14 +165,13 @@ namespace NDO.Provider
 		}
 		
 		/// <summary>
-		/// 创建Parameter
+		/// 创建Parameter: a new one each time, not a clone, since a driver's clone keeps a fixed type
+		/// and a new parameter takes its type from its value.
 		/// </summary>
 		/// <returns></returns>
 		public override IDataParameter CreateParameter() 
 		{
-			if (param == null)
-				param = Activator.CreateInstance(this.DataParameterType) as IDataParameter;
-			return (param as ICloneable).Clone() as IDataParameter;
+			return Activator.CreateInstance(this.DataParameterType) as IDataParameter;
 		}
 		
 

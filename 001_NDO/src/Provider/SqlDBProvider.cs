@@ -238,6 +238,9 @@ namespace NDO.Provider
                     stmt.MakeParam(new NDOParameter(col.Name, value, DbType.AnsiStringFixedLength));
                     break;
                 case "varchar":
+                    // varchar uses one byte per character, so its length is the size as it is.
+                    stmt.MakeParam(new NDOParameter(col.Name, value, DbType.String, col.Length, ParameterDirection.Input));
+                    break;
                 case "nvarchar":
                 case "nchar":
                     // syscolumns.length counts bytes, and nchar and nvarchar use two bytes per
@@ -716,7 +719,7 @@ namespace NDO.Provider
             try
             {
                 //获取字段信息
-                DataTable dt = mgr.CreateStatement(SqlForViewColumnInfoList).MakeInParam("vwName",view.Name).GetDataTable(view.Name);
+                DataTable dt = mgr.CreateStatement(SqlForViewColumnInfoList).MakeInParam("vwName",view.Name).GetDataTable();
                 ViewSchema.ViewColumnSchema column;
 
                 foreach (DataRow row in dt.Rows)
@@ -1030,11 +1033,10 @@ namespace NDO.Provider
                     sb.Append(Quote(c.Name)).Append(",").Append(System.Environment.NewLine).Append(Tab);
 
                 }
-                // Each column added a comma, Environment.NewLine and a tab. That is four
-                // characters when NewLine is "\r\n", so this trims the separator after the last
-                // column. A table with no columns leaves sb empty, so Remove throws; the catch
-                // below logs it and the key columns are not read.
-                sb.Remove(sb.Length - 4, 4);
+                // Each column added a comma, Environment.NewLine and a tab; this trims that
+                // separator after the last column. A table with no columns leaves sb empty, so
+                // Remove throws; the catch below logs it and the key columns are not read.
+                sb.Remove(sb.Length - System.Environment.NewLine.Length - 2, System.Environment.NewLine.Length + 2);
                 ts.strColumns = sb.ToString();
 
                 //添加键列信息
