@@ -37,6 +37,17 @@ namespace NDO
             return this.caseElse;
         }
         /// <summary>
+        /// A THEN or ELSE result is a value of its own, so the quoting follows the value's type,
+        /// not the CASE column's: text and dates are quoted, with single quotes doubled so that
+        /// O'Brien stays one literal ('O''Brien'); other values go in as their ToString form.
+        /// </summary>
+        internal static string Literal(object val)
+        {
+            if (val is string || val is char || val is DateTime)
+                return "'" + Convert.ToString(val).Replace("'", "''") + "'";
+            return Convert.ToString(val);
+        }
+        /// <summary>
         /// Writes this THEN and then the rest of the chain; a THEN with neither a following WHEN
         /// nor an ELSE is rejected because the chain would have no end.
         /// </summary>
@@ -46,15 +57,7 @@ namespace NDO
             {
                 throw new FormatException("至少需要一个WHEN 或ELSE！");
             }
-            // The result is a value of its own, so the quoting follows the value's type, not the
-            // CASE column's: text and dates are quoted, numbers go in as they are.
-            if (val is string || val is char || val is DateTime)
-                // Doubling single quotes keeps a value such as O'Brien a single literal:
-                // 'O''Brien'.
-                cs.sb.Append(" THEN '").Append(Convert.ToString(val).Replace("'", "''")).Append("'");
-            else
-                // Non-text values go in unquoted, using their ToString form.
-                cs.sb.Append(" THEN ").Append(val);
+            cs.sb.Append(" THEN ").Append(Literal(val));
             // WHEN wins over ELSE: if both were set, the ELSE on this object is never written.
             if (when != null)
                 this.when.Parse();
@@ -86,11 +89,7 @@ namespace NDO
         {
 
             cs.sb.Append(Cons.NewLineTab2);
-            // Quoted by the value's own type, as in CaseThen.
-            if (val is string || val is char || val is DateTime)
-                cs.sb.Append("ELSE '").Append(Convert.ToString(val).Replace("'", "''")).Append("'");
-            else
-                cs.sb.Append("ELSE ").Append(val);
+            cs.sb.Append("ELSE ").Append(CaseThen.Literal(val));
             cs.sb.Append(Cons.NewLineTab2).Append("END ");
         }
     }
