@@ -202,8 +202,9 @@ namespace NDO
                     if (!value.IsIndentity) //Identity不更新
                     {
                         colValue = AR.dirtyColumnSettings[value.Name];
-                        parameters.Add(value.Name, colValue);
-                        stbSQL.Append(Cons.NewLineTab).Append(Quote(value.Name)).Append(" = ").Append(provider.NamedPrefix).Append(value.Name).Append(",");
+                        string name = "__" + parameters.Count;
+                        parameters.Add(name, colValue);
+                        stbSQL.Append(Cons.NewLineTab).Append(Quote(value.Name)).Append(" = ").Append(provider.NamedPrefix).Append(name).Append(",");
                     }
                 }
             }

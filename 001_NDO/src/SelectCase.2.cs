@@ -38,12 +38,12 @@ namespace NDO
         }
         /// <summary>
         /// A THEN or ELSE result is a value of its own, so the quoting follows the value's type,
-        /// not the CASE column's: text and dates are quoted, with single quotes doubled so that
+        /// not the CASE column's: text, dates and times of day are quoted, with single quotes doubled so that
         /// O'Brien stays one literal ('O''Brien'); other values go in as their ToString form.
         /// </summary>
         internal static string Literal(object val)
         {
-            if (val is string || val is char || val is DateTime)
+            if (val is string || val is char || val is DateTime || val is TimeSpan)
                 return "'" + Convert.ToString(val).Replace("'", "''") + "'";
             return Convert.ToString(val);
         }

@@ -65,6 +65,16 @@ namespace NDO.Tests
         }
 
         [Fact]
+        public void ConditionOnAChangedColumnUpdates()
+        {
+            new ar_book { Title = "Emma" }.Save();
+            ActiveRecord a = new ActiveRecord("ar_book");
+            a["pages"] = 9;
+            Assert.Equal(1, a.NewCondition("pages").Equal(0).Update());
+            Assert.Equal(9, Convert.ToInt32(Db.Scalar("SELECT pages FROM ar_book WHERE id = 1")));
+        }
+
+        [Fact]
         public void SubclassFindsCountsAndDeletes()
         {
             foreach (string title in new[] { "a", "b", "c", "d", "e" })

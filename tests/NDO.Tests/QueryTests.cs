@@ -169,6 +169,12 @@ namespace NDO.Tests
             DataTable dt = q.Asc("emp_id").GetDataTable();
             Assert.Equal("it's dev", dt.Rows[0]["team"]);
             Assert.Equal("other", dt.Rows[3]["team"]);
+
+            q = mgr.CreateQuery("q_emp");
+            q.Select("name", q.Case("dept_id").When(1).Then(new TimeSpan(1, 30, 0)).Else(TimeSpan.Zero).End().As("at"));
+            dt = q.Asc("emp_id").GetDataTable();
+            Assert.Equal("01:30:00", Convert.ToString(dt.Rows[0]["at"]));
+            Assert.Equal("00:00:00", Convert.ToString(dt.Rows[3]["at"]));
         }
 
         [Fact]
