@@ -202,9 +202,7 @@ namespace NDO
                     if (!value.IsIndentity) //Identity不更新
                     {
                         colValue = AR.dirtyColumnSettings[value.Name];
-                        string name = "__" + parameters.Count;
-                        parameters.Add(name, colValue);
-                        stbSQL.Append(Cons.NewLineTab).Append(Quote(value.Name)).Append(" = ").Append(provider.NamedPrefix).Append(name).Append(",");
+                        stbSQL.Append(Cons.NewLineTab).Append(SetAssignment(value.Name, colValue)).Append(",");
                     }
                 }
             }

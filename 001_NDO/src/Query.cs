@@ -657,6 +657,17 @@ namespace NDO
             return cs;
         }
 
+        /// <summary>
+        /// Writes `column` = value for a SET. The value is bound under a name of its own (__n, its
+        /// place among the parameters), so a criterion on the same column cannot replace it.
+        /// </summary>
+        internal string SetAssignment(string columnName, object value)
+        {
+            string name = "__" + parameters.Count;
+            parameters.Add(name, value);
+            return Quote(columnName) + " = " + provider.NamedPrefix + name;
+        }
+
         public Query AddParam(string parmaName, Object value)
         {
             this.parameters.Add(parmaName, value);

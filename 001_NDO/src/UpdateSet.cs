@@ -40,9 +40,7 @@ namespace NDO
 		{
 			get
 			{
-				string name = "__" + query.parameters.Count;
-				query.parameters.Add(name, paramValue);
-				return query.Quote(columnName) + " = " + query.Provider.NamedPrefix + name + ",";
+				return query.SetAssignment(columnName, paramValue) + ",";
 			}
 		}
 	}
