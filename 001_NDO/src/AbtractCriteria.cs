@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace NDO
 {
@@ -91,10 +92,14 @@ namespace NDO
 				return str;
 
 			object prepared = this.PrepareValue(val);
-			if(prepared is string || prepared is char)
+			// Dates and GUIDs are quoted like text, dates in ISO form; numbers are written in the
+			// invariant culture, so a decimal keeps its '.' whatever the current culture.
+			if(prepared is DateTime)
+				prepared = ((DateTime)prepared).ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture);
+			if(prepared is string || prepared is char || prepared is Guid)
 				str += "'" + prepared.ToString().Replace("'", "''") + "'";
 			else
-				str += prepared.ToString();
+				str += Convert.ToString(prepared, CultureInfo.InvariantCulture);
 			return str;
 
 		}

@@ -258,10 +258,13 @@ namespace NDO
 					{
 						tmpStr2 = val.ToString();
 						if(isIgnoreCase) tmpStr2 = tmpStr2.ToLower();
+						// In a parameter query each value is bound instead of being written into the SQL.
+						if(con.query.IsParamQuery) tmpStr2 = con.query.Bind(isIgnoreCase ? tmpStr2 : val);
 						tmpStr = tmpStr + tmpStr2 + ",";
 					}
 				}
-				tmpStr = tmpStr.Remove(tmpStr.Length-1,1);
+				// Null values are skipped; with none left the list is written as (NULL).
+				tmpStr = tmpStr.Length == 0 ? "NULL" : tmpStr.Remove(tmpStr.Length-1,1);
 				con.sqlString = con.sqlString + tmpStr + " ) ";
 			}
 			
@@ -278,7 +281,7 @@ namespace NDO
 			if(values != null && values.Length> 0)
 			{
 				con.ParseBefore();
-				con.sqlString += "NOT IN (";
+				con.sqlString += " NOT IN (";
 				string tmpStr = "";
 				string tmpStr2 = "";
 				foreach(object val in values)
@@ -287,10 +290,13 @@ namespace NDO
 					{
 						tmpStr2 = val.ToString();
 						if(isIgnoreCase) tmpStr2 = tmpStr2.ToLower();
+						// In a parameter query each value is bound instead of being written into the SQL.
+						if(con.query.IsParamQuery) tmpStr2 = con.query.Bind(isIgnoreCase ? tmpStr2 : val);
 						tmpStr = tmpStr + tmpStr2 + ",";
 					}
 				}
-				tmpStr = tmpStr.Remove(tmpStr.Length-1,1);
+				// Null values are skipped; with none left the list is written as (NULL).
+				tmpStr = tmpStr.Length == 0 ? "NULL" : tmpStr.Remove(tmpStr.Length-1,1);
 				con.sqlString = con.sqlString + tmpStr + " ) ";
 			}
 			
@@ -306,6 +312,8 @@ namespace NDO
 		/// <param name="selectSql"></param>
 		public  Condition In(string selectSql)
 		{
+			// Text that is no sub-select is the one value to match: In("ann").
+			if(selectSql != null && !Ex.IsSelect(selectSql)) return In(new object[]{selectSql});
 			Condition con = Clone();
 			if(selectSql != null && selectSql.Trim().Length > 12)//select .from transform.
 			{
@@ -324,6 +332,7 @@ namespace NDO
 		/// <param name="selectSql"></param>
 		public Condition NotIn(string selectSql)
 		{
+			if(selectSql != null && !Ex.IsSelect(selectSql)) return NotIn(new object[]{selectSql});
 			Condition con = Clone();
 			if(selectSql != null && selectSql.Trim().Length > 12)//select .from transform.
 			{
@@ -851,6 +860,10 @@ namespace NDO
 					paraName = tableName+"_"+name;
 				if(prevOp == ConditionOp.Or)
 					paraName += "_OR";
+				// A second comparison on the same column gets a name of its own, so that it does
+				// not replace the first one's value.
+				if(query.Params.Contains(paraName))
+					paraName += "_" + query.Params.Count;
 				switch(op)
 				{
 					case ConditionOp.GreaterThan:
@@ -877,6 +890,9 @@ namespace NDO
 					case ConditionOp.NotLike:
 						sb.Append(" NOT LIKE ").Append(query.Provider.NamedPrefix).Append(paraName);
 						break;
+					default:
+						// Arithmetic, AND and OR write their value in ParseOther and bind nothing.
+						return;
 				}
 				query.Params.Add(paraName,val);
 			}
@@ -906,7 +922,7 @@ namespace NDO
 						sb.Append(" LIKE ").Append(val.ToString());
 						break;
 					case ConditionOp.NotLike:
-						sb.Append("NOT LIKE ").Append(val.ToString());
+						sb.Append(" NOT LIKE ").Append(val.ToString());
 						break;
 				}
 			}
@@ -1353,7 +1369,9 @@ namespace NDO
 
 		public Condition Clone()
 		{
-			Condition con = new Condition(this.tableName,this.name);
+			// The one-column constructor, since a condition made from a plain column has no table.
+			Condition con = new Condition(this.name);
+			con.tableName = this.tableName;
 			con.alias = this.alias;
 			con.isIgnoreCase = this.isIgnoreCase;
 			con.prevOp = this.prevOp;

@@ -33,10 +33,13 @@ namespace NDO
 
 
         /// <summary>
-        /// 返回IN语句的子查询
+        /// 返回IN语句的子查询. Text that is no sub-select is the one value to match, as
+        /// Ex.In("name", "ann") means.
         /// </summary>
         public static ICriteria In(string columnName, string selectSql)
         {
+            if (selectSql != null && !IsSelect(selectSql))
+                return new InCriteria(columnName, new object[] { selectSql });
             return new InCriteria(columnName, selectSql);
         }
         public static ICriteria In(string columnName, Query selectQuery)
@@ -52,11 +55,22 @@ namespace NDO
             return new InCriteria(columnName, values);
         }
         /// <summary>
-        /// 返回IN语句的子查询
+        /// 返回IN语句的子查询. When the last text is no sub-select, the call is a column and two
+        /// values to match, as Ex.In("name", "ann", "bob") means.
         /// </summary>
         public static ICriteria In(string tableName, string columnName, string selectSql)
         {
+            if (selectSql != null && !IsSelect(selectSql))
+                return new InCriteria(tableName, new object[] { columnName, selectSql });
             return new InCriteria(tableName, columnName, selectSql);
+        }
+
+        /// <summary>
+        /// True when the text is a sub-select (SELECT ..., also inside parentheses).
+        /// </summary>
+        internal static bool IsSelect(string sql)
+        {
+            return sql != null && sql.TrimStart('(', ' ', '\t', '\r', '\n').StartsWith("SELECT", StringComparison.OrdinalIgnoreCase);
         }
 
         public static ICriteria In(string tableName, string columnName, Query selectQuery)

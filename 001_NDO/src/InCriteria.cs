@@ -154,7 +154,11 @@ namespace NDO
 				{
 					foreach(object o in values)
 					{
-						str = AppendVal(ref str,o) + ",";
+						// In a parameter query each value is bound instead of being written into the SQL.
+						if(query.IsParamQuery && o != null)
+							str += query.Bind(PrepareValue(o)) + ",";
+						else
+							str = AppendVal(ref str,o) + ",";
 					}
 					str = str.Remove(str.Length - 1,1);
 					str += "))";

@@ -658,14 +658,23 @@ namespace NDO
         }
 
         /// <summary>
-        /// Writes `column` = value for a SET. The value is bound under a name of its own (__n, its
-        /// place among the parameters), so a criterion on the same column cannot replace it.
+        /// Writes `column` = value for a SET. The value is bound through Bind, so a criterion on the
+        /// same column cannot replace it.
         /// </summary>
         internal string SetAssignment(string columnName, object value)
         {
+            return Quote(columnName) + " = " + Bind(value);
+        }
+
+        /// <summary>
+        /// Binds the value under a name of its own (__n, its place among the parameters) and
+        /// returns its placeholder.
+        /// </summary>
+        internal string Bind(object value)
+        {
             string name = "__" + parameters.Count;
             parameters.Add(name, value);
-            return Quote(columnName) + " = " + provider.NamedPrefix + name;
+            return provider.NamedPrefix + name;
         }
 
         public Query AddParam(string parmaName, Object value)

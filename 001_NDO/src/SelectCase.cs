@@ -162,8 +162,9 @@ namespace NDO
 				if(this.isIgnoreCase)
 					this.sb.Append("LOWER(");
 
+				// A column given without a table belongs to the main table, as for its schema below.
 				if(!this.query.IsSingleTableQuery)
-					this.sb.Append(query.Quote(this.tableName)).Append(".").Append(query.Quote(columnName));
+					this.sb.Append(query.Quote(this.tableName == null || this.tableName.Trim()=="" ? query.MainTable : this.tableName)).Append(".").Append(query.Quote(columnName));
 				else
 					this.sb.Append(query.Quote(this.columnName));
 

@@ -76,6 +76,9 @@ namespace NDO
 							cName += "_OR";
 						}
 					}
+					// Two AND conditions on one column, such as a lower and an upper bound, need two names.
+					if(Query.Params.Contains(cName))
+						cName += "_" + Query.Params.Count;
 
 					str += query.Provider.NamedPrefix + cName;
 					query.Params.Add(cName,this.PrepareValue(paramValue));

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using NDO;
 using Xunit;
@@ -14,9 +15,9 @@ namespace NDO.Tests
         {
             Db.Exec("DROP TABLE IF EXISTS q_emp", "DROP TABLE IF EXISTS q_dept",
                 "CREATE TABLE q_dept (dept_id INT PRIMARY KEY, dname VARCHAR(20) NOT NULL)",
-                "CREATE TABLE q_emp (emp_id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(20) NOT NULL, age INT NULL, dept_id INT NULL, salary DECIMAL(10,2) NOT NULL DEFAULT 0)",
+                "CREATE TABLE q_emp (emp_id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(20) NOT NULL, age INT NULL, dept_id INT NULL, salary DECIMAL(10,2) NOT NULL DEFAULT 0, hired DATE NULL)",
                 "INSERT INTO q_dept VALUES (1, 'dev'), (2, 'ops')",
-                "INSERT INTO q_emp (name, age, dept_id, salary) VALUES ('ann', 30, 1, 100), ('bob', 40, 1, 200), ('cid', NULL, 2, 300), ('dan', 50, NULL, 400)");
+                "INSERT INTO q_emp (name, age, dept_id, salary, hired) VALUES ('ann', 30, 1, 100, '2020-01-15'), ('bob', 40, 1, 200, NULL), ('cid', NULL, 2, 300, NULL), ('dan', 50, NULL, 400, NULL)");
         }
 
         private static string[] Names(DataTable dt)
@@ -63,6 +64,9 @@ namespace NDO.Tests
             Assert.Equal(new[] { "bob" }, NamesWhere(Ex.Like("name", "b%")));
             Assert.Equal(new[] { "ann", "cid" }, NamesWhere(Ex.In("emp_id", 1, 3)));
             Assert.Equal(new[] { "ann", "cid" }, NamesWhere(Ex.In("name", new object[] { "ann", "cid" })));
+            Assert.Equal(new[] { "bob" }, NamesWhere(Ex.In("name", "bob")));
+            Assert.Equal(new[] { "ann", "dan" }, NamesWhere(Ex.In("name", "ann", "dan")));
+            Assert.Equal(new[] { "ann" }, NamesWhere(Ex.In("name", new object[] { "C:\\", "ann" })));
             Assert.Equal(new[] { "cid" }, NamesWhere(Ex.In("dept_id", "SELECT dept_id FROM q_dept WHERE dname = 'ops'")));
             Query sub = mgr.CreateQuery("q_dept").SelectColumn("dept_id").Where("dname", "dev");
             Assert.Equal(new[] { "ann", "bob" }, NamesWhere(Ex.In("dept_id", sub)));
@@ -75,6 +79,8 @@ namespace NDO.Tests
             Query q = mgr.CreateQuery("q_emp");
             Where w = q.NewWhere("dept_id", 1).And("age", Op.GreaterOrEquals, 35);
             Assert.Equal(new[] { "bob" }, Names(w.GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "bob" }, Names(q.NewWhere("age", Op.GreaterOrEquals, 35).And("age", Op.LessOrEquals, 45).GetDataTable()));
             q = mgr.CreateQuery("q_emp");
             Assert.Equal(new[] { "ann" }, Names(q.NewWhere("dept_id", 1).Not(Ex.Equals("name", "bob")).GetDataTable()));
         }
@@ -96,6 +102,61 @@ namespace NDO.Tests
             Assert.Equal(new[] { "ann", "bob" }, Names(q.Where(q.NewCondition("salary").Between(100, 200)).Asc("emp_id").GetDataTable()));
             q = mgr.CreateQuery("q_emp");
             Assert.Equal(new[] { "cid" }, Names(q.Where(q.NewCondition("age").IsNull()).GetDataTable()));
+        }
+
+        [Fact]
+        public void ConditionValuesAndRepeatedColumns()
+        {
+            // Text values of In/NotIn are bound, a single one included; a list of nulls matches nothing.
+            Query q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "ann", "cid" }, Names(q.Where(q.NewCondition("name").In("ann", "cid")).Asc("emp_id").GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "cid", "dan" }, Names(q.Where(q.NewCondition("name").NotIn("ann", "bob")).Asc("emp_id").GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "bob" }, Names(q.Where(q.NewCondition("name").In("bob")).GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "ann", "cid", "dan" }, Names(q.Where(q.NewCondition("name").NotIn("bob")).Asc("emp_id").GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Assert.Empty(q.Where(q.NewCondition("name").In(new object[] { null })).GetDataTable().Rows);
+            // A condition made from a plain column clones itself for Between.
+            q = mgr.CreateQuery("q_emp");
+            Condition salary = new Condition("salary");
+            salary.Query = q;
+            Assert.Equal(new[] { "ann", "bob" }, Names(q.Where(salary.Between(100, 200)).Asc("emp_id").GetDataTable()));
+            // Two bounds on one column, and an AND with a plain value after a comparison.
+            q = mgr.CreateQuery("q_emp");
+            Assert.Equal(new[] { "bob" }, Names(q.Where((q.NewCondition("age") >= 35) & (q.NewCondition("age") <= 45)).GetDataTable()));
+            q = mgr.CreateQuery("q_emp");
+            Condition older = q.NewCondition("age").GT(45).And("salary > 0");
+            Assert.Equal(1, q.Params.Count);
+            Assert.Equal(new[] { "dan" }, Names(q.Where(older).GetDataTable()));
+
+            q = mgr.CreateQuery("q_emp");
+            q.IsParamQuery = false;
+            Assert.Contains("`name` NOT LIKE 'b%'", q.Where(q.NewCondition("name").NotLike("'b%'")).GenerateSelectSql());
+            q = mgr.CreateQuery("q_emp");
+            q.IsParamQuery = false;
+            Assert.Contains("`emp_id` NOT IN (1,2 )", q.Where(q.NewCondition("emp_id").NotIn(1, 2)).GenerateSelectSql());
+        }
+
+        [Fact]
+        public void LiteralValuesAreQuotedAndCultureFree()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Query q = mgr.CreateQuery("q_emp");
+                q.IsParamQuery = false;
+                Assert.Equal(new[] { "bob", "cid", "dan" }, Names(q.Where(Ex.GreatThan("salary", 150.5m)).Asc("emp_id").GetDataTable()));
+                q = mgr.CreateQuery("q_emp");
+                q.IsParamQuery = false;
+                Assert.Equal(new[] { "ann" }, Names(q.Where(Ex.Equals("hired", new DateTime(2020, 1, 15))).GetDataTable()));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -159,6 +220,13 @@ namespace NDO.Tests
             q.Select("q_emp.name", q.Case("q_dept.dname").When("dev").Then(1).Else(0).End().As("is_dev"));
             dt = q.Desc("q_emp.emp_id").GetDataTable();
             Assert.Equal(0, Convert.ToInt32(dt.Rows[0]["is_dev"]));
+
+            // A CASE column without its table is the main table's.
+            q = mgr.CreateQuery("q_emp");
+            q.InnerJoin("q_dept").On("dept_id", "dept_id");
+            q.Select("q_emp.name", q.Case("dept_id").When(2).Then(1).Else(0).End().As("is_ops"));
+            dt = q.Desc("q_emp.emp_id").GetDataTable();
+            Assert.Equal(1, Convert.ToInt32(dt.Rows[0]["is_ops"]));
         }
 
         [Fact]
