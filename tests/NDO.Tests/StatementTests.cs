@@ -109,6 +109,20 @@ namespace NDO.Tests
         }
 
         [Fact]
+        public void DisposedStatementsAndNullDictionariesLeaveTheManagerWorking()
+        {
+            using (NDO.Impl.Statement own = new NDO.Impl.Statement())
+                Assert.Equal(2L, Convert.ToInt64(own.GetScalar("SELECT COUNT(*) FROM st_person WHERE age > 0")));
+            using (NDO.Impl.Statement made = (NDO.Impl.Statement)mgr.CreateStatement())
+                Assert.Equal("ann", made.GetScalar("SELECT name FROM st_person WHERE id = 1"));
+            Assert.Equal("bob", mgr.CreateStatement("SELECT name FROM st_person WHERE id = 2").GetScalar());
+
+            IStatement stmt = mgr.CreateStatement();
+            Assert.Equal(3, stmt.GetDataTableByParams("SELECT * FROM st_person", (IDictionary)null).Rows.Count);
+            Assert.Equal("cid", stmt.MakeInParam("id", 3).GetScalar("SELECT name FROM st_person WHERE id = @id"));
+        }
+
+        [Fact]
         public void RowsBecomeObjects()
         {
             IList list = mgr.CreateStatement("SELECT * FROM st_person ORDER BY id").ForList(typeof(Person));

@@ -544,7 +544,9 @@ namespace NDO.Impl
 				// therefore supply its parameters again.
 				cmd.Parameters.Clear( );
 				// When parameters was replaced by a caller's dictionary through a ByParams
-				// overload, this clears the caller's own dictionary.
+				// overload, this clears the caller's own dictionary. A ByParams call given null
+				// leaves no dictionary, so the statement gets a new one for its later calls.
+				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 
@@ -700,6 +702,7 @@ namespace NDO.Impl
 				// open. Output parameter values are therefore not readable through cmd after this
 				// call.
 				cmd.Parameters.Clear( );
+				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 			
@@ -785,6 +788,7 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
+				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 			
@@ -833,6 +837,7 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
+				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 			
@@ -997,6 +1002,7 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
+				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 			
@@ -1232,6 +1238,7 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
+				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 			
@@ -1329,6 +1336,7 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
+				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 		}
@@ -1426,6 +1434,7 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
+				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 		}
@@ -2009,16 +2018,9 @@ namespace NDO.Impl
             // Clean up my resources
             if (disposing)
             {
-                // Db is disposed through a cast to DbManager. Any other IDbManager implementation
-                // throws InvalidCastException here.
-                if (Db != null)
-                    ((DbManager)Db).Dispose();
-                // conn and cmd are disposed without a null check. A second Dispose call leaves Db
-                // null but still disposes these again.
-                conn.Dispose();
+                // The manager and its connection are not the statement's own: NDOManager hands the
+                // same ones to every statement of the thread, so only the command is released.
                 cmd.Dispose();
-                // Only Db is reset. conn and cmd keep their references to objects that have
-                // already been disposed.
                 Db = null;
             }
         }

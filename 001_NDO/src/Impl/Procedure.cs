@@ -22,9 +22,18 @@ namespace NDO.Impl
         public Procedure(string connectionString, string commandText) : base(connectionString, commandText) { }
         #endregion
 
+        /// <summary>
+        /// Parameters still on the command belong to a reader, whose out values arrive when it is
+        /// closed, so they are read again here.
+        /// </summary>
         public IDictionary OutParams
         {
-            get { return this.outParameters; }
+            get
+            {
+                if (this.cmd.Parameters.Count > 0)
+                    PostExecuted();
+                return this.outParameters;
+            }
         }
 
         public override CommandType CommandType
@@ -99,11 +108,14 @@ namespace NDO.Impl
 
         private void PrepareSPCommand(object[] ps)
         {
+            // A reader's parameters stay on the command until the next execution (see GetReader).
+            cmd.Parameters.Clear();
             if (ps == null || ps.Length == 0)
                 base.PrepareCommand();
             else if (ps[0] is NDOParameter)
             {
-                ConvertNDOParameters(ps as NDOParameter[]);
+                // ps is an object[] when the NDOParameters are passed one by one, so each is cast.
+                ConvertNDOParameters(Array.ConvertAll(ps, p => (NDOParameter)p));
                 base.PrepareCommand();
             }
             else
@@ -129,11 +141,12 @@ namespace NDO.Impl
 
         private IDbDataAdapter PrepareSPAdapter(object[] ps)
         {
+            cmd.Parameters.Clear();
             if (ps == null || ps.Length == 0)
                 return base.PrepareAdapter();
             else if (ps[0] is NDOParameter)
             {
-                ConvertNDOParameters(ps as NDOParameter[]);
+                ConvertNDOParameters(Array.ConvertAll(ps, p => (NDOParameter)p));
                 return base.PrepareAdapter();
             }
 
@@ -216,7 +229,7 @@ namespace NDO.Impl
 
         public object GetOutValue(string paramterName)
         {
-            if (this.outParameters.Count >= 1)
+            if (this.OutParams.Count >= 1)
             {
                 if (Db.DBProvider.UseNamedPrefixInParameter)
                     paramterName = Db.DBProvider.FormatParameterNameForParameter(paramterName);
@@ -407,7 +420,10 @@ namespace NDO.Impl
             }
             finally
             {
-                cmd.Parameters.Clear();
+                // The driver writes the out values into the parameters when the reader is closed,
+                // so a returned reader keeps them; OutParams reads them then.
+                if (reader == null)
+                    cmd.Parameters.Clear();
             }
 
             return reader;
