@@ -102,7 +102,17 @@ namespace NDO
             // Enums are parsed from the value's text, so both a name such as "Active" and a
             // numeric string such as "2" are accepted.
             if (type.IsEnum)
-                pValue = Enum.Parse(type, pValue.ToString());
+            {
+                // A text that names no member is logged like a failed conversion below.
+                try
+                {
+                    pValue = Enum.Parse(type, pValue.ToString());
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Debug.WriteLine(type.Name + "." + p.Name + " : " + ex.Message);
+                }
+            }
             else if (pValue.GetType() != p.PropertyType)
             {
                 // If ChangeType fails, the unconverted value is still passed to SetValue below.
@@ -406,31 +416,36 @@ namespace NDO
             // A null reader leaves the list unchanged.
             if (reader == null) return;
 
-            // Obtain the Reflection information for the Type
-            ReflectionInfo ri = ReflectionInfo.GetInstance(objType);
-            //Get the public properties
-            PropertyInfo[] objProperties = ri.SetterProperties;
-            // These early returns skip CloseReader, so the reader stays open even when closeReader
-            // is true.
-            if (objProperties == null || objProperties.Length < 1) return;
-
-            //Load ordinals
-            int[] arrOrdinals = GetOrdinals(objProperties, reader);
-            if (arrOrdinals == null || arrOrdinals.Length < 1) return;
-
-            object obj;
-            // Each row gets a new instance created with a nonpublic constructor allowed. The list
-            // is appended to, never cleared.
-            while (reader.Read()) // do load
+            try
             {
-                obj = Activator.CreateInstance(objType, true);
-                DoLoadObject(obj, reader, objProperties, arrOrdinals);
-                list.Add(obj);
-            }
+                // Obtain the Reflection information for the Type
+                ReflectionInfo ri = ReflectionInfo.GetInstance(objType);
+                //Get the public properties
+                PropertyInfo[] objProperties = ri.SetterProperties;
+                // The early returns and any failure still close the reader below when closeReader
+                // is true.
+                if (objProperties == null || objProperties.Length < 1) return;
 
-            //Close reader
-            if (closeReader)
-                CloseReader(ref reader);
+                //Load ordinals
+                int[] arrOrdinals = GetOrdinals(objProperties, reader);
+                if (arrOrdinals == null || arrOrdinals.Length < 1) return;
+
+                object obj;
+                // Each row gets a new instance created with a nonpublic constructor allowed. The list
+                // is appended to, never cleared.
+                while (reader.Read()) // do load
+                {
+                    obj = Activator.CreateInstance(objType, true);
+                    DoLoadObject(obj, reader, objProperties, arrOrdinals);
+                    list.Add(obj);
+                }
+            }
+            finally
+            {
+                //Close reader
+                if (closeReader)
+                    CloseReader(ref reader);
+            }
         }
 
         /// <summary>
@@ -459,35 +474,40 @@ namespace NDO
         {
             if (reader == null) return;
 
-            // Obtain the Reflection information for the Type
-            ReflectionInfo ri = ReflectionInfo.GetInstance(objType);
-            //Get the public properties
-            PropertyInfo[] objProperties = ri.SetterProperties;
-            if (objProperties == null || objProperties.Length < 1) return;
-
-            //Load ordinals
-            int[] arrOrdinals = GetOrdinals(objProperties, reader);
-            if (arrOrdinals == null || arrOrdinals.Length < 1) return;
-
-
-            //do the load
-            int index = -1;
-            int end = startRecord + length;
-            while (reader.Read())
+            try
             {
-                index++;
-                if (index < startRecord) continue;
-                // Stops reading as soon as the window is full, leaving any later rows unread.
-                if (index >= end) break;
+                // Obtain the Reflection information for the Type
+                ReflectionInfo ri = ReflectionInfo.GetInstance(objType);
+                //Get the public properties
+                PropertyInfo[] objProperties = ri.SetterProperties;
+                if (objProperties == null || objProperties.Length < 1) return;
 
-                object obj = Activator.CreateInstance(objType, true);
-                DoLoadObject(obj, reader, objProperties, arrOrdinals);
-                list.Add(obj);
+                //Load ordinals
+                int[] arrOrdinals = GetOrdinals(objProperties, reader);
+                if (arrOrdinals == null || arrOrdinals.Length < 1) return;
+
+
+                //do the load
+                int index = -1;
+                int end = startRecord + length;
+                while (reader.Read())
+                {
+                    index++;
+                    if (index < startRecord) continue;
+                    // Stops reading as soon as the window is full, leaving any later rows unread.
+                    if (index >= end) break;
+
+                    object obj = Activator.CreateInstance(objType, true);
+                    DoLoadObject(obj, reader, objProperties, arrOrdinals);
+                    list.Add(obj);
+                }
             }
-
-            //Close reader
-            if (closeReader)
-                CloseReader(ref reader);
+            finally
+            {
+                //Close reader
+                if (closeReader)
+                    CloseReader(ref reader);
+            }
         }
         #endregion
         #region FillObject
@@ -571,15 +591,15 @@ namespace NDO
                     if (intefaceType != null)
                     {
                         ICloneable ItemValue = (ICloneable)p.GetValue(ObjectToClone, null);
-                        p.SetValue(IarrayList, ItemValue.Clone(), null);
+                        p.SetValue(IarrayList, ItemValue == null ? null : ItemValue.Clone(), null);
                     }
                     else p.SetValue(IarrayList, p.GetValue(ObjectToClone, null), null);
 
                     //array
                     intefaceType = p.PropertyType.GetInterface("IEnumerable", true);
                     // Collections also get per-element cloning. This works on the collection
-                    // already assigned to the copy.
-                    if (intefaceType != null)
+                    // already assigned to the copy; a null collection has nothing to clone.
+                    if (intefaceType != null && p.GetValue(ObjectToClone, null) != null)
                     {
                         IEnumerable enumerableValue = (IEnumerable)p.GetValue(ObjectToClone, null);
                         Type IListType = p.PropertyType.GetInterface("IList", true);
@@ -588,8 +608,15 @@ namespace NDO
                         if (IListType != null)
                         {
                             // Elements are written back by position into the copy's list.
-                            // Non-cloneable elements stay as they are.
+                            // Non-cloneable elements stay as they are. A list that is not
+                            // cloneable itself was copied by reference, so the copy gets its own.
                             IList iList = (IList)p.GetValue(IarrayList, null);
+                            if (iList == enumerableValue)
+                            {
+                                iList = (IList)Activator.CreateInstance(iList.GetType());
+                                foreach (Object element in enumerableValue) iList.Add(element);
+                                p.SetValue(IarrayList, iList, null);
+                            }
                             foreach (Object element in enumerableValue)
                             {
                                 Object subValue = element;
@@ -605,8 +632,16 @@ namespace NDO
                         else if (IDictionaryType != null)
                         {
                             IDictionary iDictionary = (IDictionary)p.GetValue(IarrayList, null);
+                            if (iDictionary == enumerableValue)
+                            {
+                                iDictionary = (IDictionary)Activator.CreateInstance(iDictionary.GetType());
+                                foreach (DictionaryEntry element in (IDictionary)enumerableValue) iDictionary.Add(element.Key, element.Value);
+                                p.SetValue(IarrayList, iDictionary, null);
+                            }
                             i = 0;
-                            foreach (DictionaryEntry element in enumerableValue)
+                            // Read through IDictionary, whose entries are DictionaryEntry for generic
+                            // dictionaries too.
+                            foreach (DictionaryEntry element in (IDictionary)enumerableValue)
                             {
                                 DictionaryEntry item = element;
                                 intefaceType = item.Value.GetType().GetInterface("ICloneable", true);

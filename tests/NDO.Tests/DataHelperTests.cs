@@ -15,6 +15,27 @@ namespace NDO.Tests
         public ArrayList Tags { get; set; }
     }
 
+    public enum Kind { Plain, Bold }
+
+    public class Styled
+    {
+        public long Id { get; set; }
+        public Kind Name { get; set; }
+        public int Age { get; set; }
+    }
+
+    public class Shelf
+    {
+        public System.Collections.Generic.List<ArrayList> Rows { get; set; }
+        public System.Collections.Generic.Dictionary<string, ArrayList> Named { get; set; }
+    }
+
+    public class Refused
+    {
+        public Refused() { throw new InvalidOperationException("no"); }
+        public int Id { get; set; }
+    }
+
     public class DataHelperTests
     {
         private static DataTable People()
@@ -44,6 +65,22 @@ namespace NDO.Tests
             Person two = (Person)all.GetValue(1);
             Assert.Equal("", two.Name);
             Assert.Equal(0, two.Age);
+
+            // A text that names no enum member is passed over, as other failed conversions are.
+            IDataReader styled = People().CreateDataReader();
+            Styled s = (Styled)DataHelper.PopulateObjectByManaged(styled, typeof(Styled));
+            Assert.Equal(Kind.Plain, s.Name);
+            Assert.Equal(30, s.Age);
+            // The reader is closed when the type has nothing to fill, and when a row fails.
+            IDataReader none = People().CreateDataReader();
+            Assert.Empty(DataHelper.PopulateObjectArray(none, typeof(object)));
+            Assert.True(none.IsClosed);
+            IDataReader window = People().CreateDataReader(), held = window;
+            Assert.Empty(DataHelper.PopulateObjectSet(typeof(object), ref window, 0, 1));
+            Assert.True(held.IsClosed);
+            IDataReader failing = People().CreateDataReader();
+            Assert.ThrowsAny<Exception>(() => DataHelper.PopulateObjectArray(failing, typeof(Refused)));
+            Assert.True(failing.IsClosed);
         }
 
         [Fact]
@@ -57,6 +94,18 @@ namespace NDO.Tests
             Assert.Equal(3, copy.Count);
             Assert.NotSame(t.Tags, copy.Tags);
             Assert.Equal(t.Tags, copy.Tags);
+            // Null values are copied as null; a list that cannot clone itself is copied element by element.
+            Assert.Null(((Tagged)DataHelper.CloneObject(new Tagged())).Name);
+            ArrayList row = new ArrayList { "a" };
+            Shelf shelf = new Shelf { Rows = new System.Collections.Generic.List<ArrayList> { row },
+                Named = new System.Collections.Generic.Dictionary<string, ArrayList> { { "r", row } } };
+            Shelf shelfCopy = (Shelf)DataHelper.CloneObject(shelf);
+            Assert.NotSame(shelf.Rows, shelfCopy.Rows);
+            Assert.Same(row, shelf.Rows[0]);
+            Assert.NotSame(row, shelfCopy.Rows[0]);
+            Assert.Equal(row, shelfCopy.Rows[0]);
+            Assert.Same(row, shelf.Named["r"]);
+            Assert.Equal(row, shelfCopy.Named["r"]);
 
             DataHelper.InitializeObject(copy);
             Assert.Equal("", copy.Name);
