@@ -424,8 +424,8 @@ namespace NDO
 			}
 			finally 
 			{
-				// The reader is closed even when loading fails.
-				dr.Close();
+				// The reader is closed even when loading fails; there is none when getting it failed.
+				if (dr != null) dr.Close();
 			}
 		}
 
@@ -453,7 +453,7 @@ namespace NDO
 			}
 			finally 
 			{
-				dr.Close();
+				if (dr != null) dr.Close();
 			}
 		}
 
@@ -486,9 +486,10 @@ namespace NDO
 			}
 			catch (Exception ex)
 			{
-				// A failure while reading fields is only written to the debug output, and the
-				// fields read so far stay loaded.
+				// A failure while reading fields is written to the debug output and thrown again,
+				// so a half-loaded record is not marked as loaded.
 				Debug.WriteLine(ex.Message);
+				throw;
 			}
 			//After a load the column settings will be cleared
 			this.dirtyColumnSettings.Clear();
@@ -596,7 +597,12 @@ namespace NDO
 					list.Add(r);
 				}
 			}
-			catch { }
+			finally
+			{
+				// A row that fails to load ends the call with its error; the reader, and with it
+				// the connection, is closed either way.
+				dr.Close();
+			}
 
 			return (list);	
 		}
@@ -620,7 +626,11 @@ namespace NDO
 					list.Add(r);
 				}
 			}
-			catch {}
+			catch
+			{
+				// A row that fails to load ends the call with its error, not with a shorter list.
+				throw;
+			}
 			return list; 
 		}
 
@@ -746,7 +756,7 @@ namespace NDO
 			catch (Exception ex)
 			{
 				log.Error(ex.Message, ex);
-				throw ex;
+				throw;
 			}
 		}
 		public static object FindById(string tableName, object id)
@@ -813,7 +823,7 @@ namespace NDO
 			catch (Exception ex)
 			{
 				log.Error(ex.Message, ex);
-				throw ex;
+				throw;
 			}
 		}
 		public static int DeleteById(string tableName, object id)

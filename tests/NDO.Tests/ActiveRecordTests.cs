@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Data;
 using NDO;
 using Xunit;
 
@@ -94,6 +95,33 @@ namespace NDO.Tests
             Assert.Equal(1, ActiveRecord.DeleteById(typeof(ar_book), 3));
             Assert.Equal(1, ActiveRecord.DeleteById("ar_book", 4));
             Assert.Equal(1L, new ar_book().Count());
+        }
+
+        [Fact]
+        public void FailedLoadsAndFindsReportTheirErrors()
+        {
+            new ar_book { Title = "a" }.Save();
+            new ar_book().Find();
+            Assert.False(NDOManager.Instance.IsOpen());
+
+            // Rows with a column the schema does not know, or without one it has.
+            INDOManager mgr = NDOManager.Instance;
+            using (IDataReader dr = mgr.CreateStatement("SELECT id, 1 AS extra FROM ar_book").GetReader())
+            {
+                Assert.True(dr.Read());
+                Assert.ThrowsAny<Exception>(() => new ActiveRecord("ar_book").Load(dr));
+            }
+            Assert.ThrowsAny<Exception>(() => new ar_book().PopulateList(mgr.CreateStatement("SELECT title, 1 AS extra FROM ar_book").GetReader()));
+            Assert.ThrowsAny<Exception>(() => new ar_book().PopulateList(mgr.CreateStatement("SELECT id FROM ar_book").GetDataTable()));
+            Assert.False(mgr.IsOpen());
+
+            // No table at all: the database's own error, with where it was raised.
+            ActiveRecord gone = new ActiveRecord("ar_book");
+            Db.Exec("DROP TABLE ar_book");
+            Assert.Contains("ar_book", Assert.ThrowsAny<Exception>(() => gone.Load()).Message);
+            Assert.Contains("ar_book", Assert.ThrowsAny<Exception>(() => gone.LoadByKey(1)).Message);
+            Assert.Contains("LoadByKey", Assert.ThrowsAny<Exception>(() => ActiveRecord.FindById_(typeof(ar_book), 1)).StackTrace);
+            Assert.Contains("ActiveRecord.Delete(", Assert.ThrowsAny<Exception>(() => ActiveRecord.DeleteById_(typeof(ar_book), 1)).StackTrace);
         }
 
         [Fact]
