@@ -128,7 +128,13 @@ namespace NDO
 				}
 				else if(key.ToLower()=="user" || key.ToLower()=="user id")
 				{
+					// A SQL user signs in with its password, not with integrated security.
 					db.user=items[1];
+					db.sSPI=false;
+				}
+				else if(key.ToLower()=="password")
+				{
+					db.password=items[1];
 				}
 
 			}

@@ -9,6 +9,20 @@ using Xunit;
 namespace NDO.Tests
 {
     /// <summary>
+    /// A second driver found by name, beside MySql.Data.
+    /// </summary>
+    public class OdbcByName : ReflectionBaseProvider
+    {
+        public OdbcByName() : base("System.Data.Odbc", "System.Data.Odbc.OdbcConnection", "System.Data.Odbc.OdbcParameter",
+            "System.Data.Odbc.OdbcCommand", "System.Data.Odbc.OdbcDataAdapter") { }
+    }
+
+    public class NoSuchDriver : ReflectionBaseProvider
+    {
+        public NoSuchDriver() : base("No.Such.Driver", "C", "P", "Cmd", "A") { }
+    }
+
+    /// <summary>
     /// SQL Server and OLE DB have no server here: only their members that need none.
     /// </summary>
     public class ProviderTests
@@ -36,6 +50,11 @@ namespace NDO.Tests
             Assert.Equal(1, sql.UserParametersStartIndex);
             Assert.Equal("SELECT TOP 10 * FROM T ORDER BY id ASC", sql.GenerateSqlForPageByTableName("T", 0, 10, "id", "ASC"));
             Assert.Contains("SELECT TOP 20 TMP2.id", sql.GenerateSqlForPageBySql("SELECT * FROM T", 2, 10, "id", "ASC"));
+            // Descending pages start below the smallest key already shown.
+            Assert.Contains("WHERE id < (SELECT MIN(id)", sql.GenerateSqlForPageByTableName("T", 1, 10, "id", "DESC"));
+            Assert.Contains("WHERE TMP.id < (SELECT MIN(TMP3.id)", sql.GenerateSqlForPageBySql("SELECT * FROM T", 1, 10, "id", "DESC"));
+            Assert.Equal(DbType.Binary, sql.GetDbType("image"));
+            Assert.Equal(DbType.Binary, sql.GetDbType("varbinary"));
 
             SqlParameter p = (SqlParameter)sql.CreateParameter(new NDOParameter("name", DbType.String, 50, ParameterDirection.Output));
             Assert.Equal(50, p.Size);
@@ -85,6 +104,32 @@ namespace NDO.Tests
         }
 
         [Fact]
+        public void EachReflectedDriverMakesItsOwnObjects()
+        {
+            // Types are compared by name: a driver loaded from its file has types of its own.
+            DBProvider mysql = DBProvider.Instance;
+            Assert.Equal("MySqlCommand", mysql.CreateCommand().GetType().Name);
+            Assert.Equal("MySqlConnection", mysql.CreateConnection().GetType().Name);
+            Assert.Equal("MySqlDataAdapter", mysql.CreateDataAdapter().GetType().Name);
+            OdbcByName odbc = new OdbcByName();
+            Assert.Equal("OdbcCommand", odbc.CreateCommand().GetType().Name);
+            Assert.Equal("OdbcConnection", odbc.CreateConnection().GetType().Name);
+            Assert.Equal("OdbcDataAdapter", odbc.CreateDataAdapter().GetType().Name);
+
+            // A file that is named .dll but is no assembly is passed over while the driver is sought.
+            string fake = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "not_an_assembly.dll");
+            System.IO.File.WriteAllText(fake, "native");
+            try
+            {
+                Assert.Contains("No.Such.Driver", Assert.Throws<NullReferenceException>(() => new NoSuchDriver()).Message);
+            }
+            finally
+            {
+                System.IO.File.Delete(fake);
+            }
+        }
+
+        [Fact]
         public void ConnectionStringParseAndBuild()
         {
             DbConnectionString cs = DbConnectionString.Parse("Provider=SQLOLEDB;Server=s1;Database=db;User ID=sa;Password=x;");
@@ -92,10 +137,11 @@ namespace NDO.Tests
             Assert.Equal("s1", cs.Server);
             Assert.Equal("db", cs.Database);
             Assert.Equal("sa", cs.User);
+            // A SQL user keeps its password instead of turning into integrated security.
+            Assert.Equal("Provider=SQLOLEDB;Data Source=s1;Initial Catalog=db;User ID=sa;Password =x;", cs.ConnectionString);
+            cs.SSPI = true;
             Assert.Equal("Provider=SQLOLEDB;Data Source=s1;Initial Catalog=db;Integrated Security=SSPI;", cs.ConnectionString);
-            cs.SSPI = false;
-            cs.Password = "pw";
-            Assert.Equal("Provider=SQLOLEDB;Data Source=s1;Initial Catalog=db;User ID=sa;Password =pw;", cs.ConnectionString);
+            Assert.Equal("Data Source=s1;Integrated Security=SSPI;", DbConnectionString.Parse("Server=s1;").ConnectionString);
             Assert.Throws<FormatException>(() => DbConnectionString.Parse("Server=s1"));
             Assert.Throws<FormatException>(() => DbConnectionString.Parse("Server=a=b;"));
         }

@@ -339,9 +339,9 @@ namespace NDO.Provider
 				{				
 					builder.Append(row["TABLE_NAME"] as string).Append("|");
 				}
-				// If there are no rows, the builder is empty and this throws. The error is logged,
-				// and the result is then a single empty string.
-				builder.Remove(builder.Length - 1,1);
+				// With no rows the builder is empty, and the result is an empty list.
+				if(builder.Length > 0)
+					builder.Remove(builder.Length - 1,1);
 				log.Info("------------得到所有表完成-----------");
 			}
 			catch(Exception e)
@@ -350,7 +350,7 @@ namespace NDO.Provider
 			}
 			// The result is built by splitting on '|', so a table name that contains '|' is split
 			// into separate entries.
-			return builder.ToString().Split('|');
+			return builder.Length == 0 ? new string[0] : builder.ToString().Split('|');
 		}
 
 		public override string[] GetViewList()
@@ -366,8 +366,8 @@ namespace NDO.Provider
 					restrictions[1]=this.DbOwner;
 
 				// The same "VIEW" type restriction and owner filter are applied as in the table
-				// list.
-				DataTable dt=Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Views,restrictions);				
+				// list, on the same rowset: the Views rowset takes no type restriction.
+				DataTable dt=Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables,restrictions);				
 				
 				//不缓存表名信息，因为有可能在运行时更新了表
 				if(NDOManager.CurrentInstance.AutoClose) 
@@ -377,14 +377,15 @@ namespace NDO.Provider
 				{				
 					builder.Append(row["TABLE_NAME"] as string).Append("|");
 				}
-				builder.Remove(builder.Length - 1,1);
+				if(builder.Length > 0)
+					builder.Remove(builder.Length - 1,1);
 				log.Info("------------得到所有表完成-----------");
 			}
 			catch(Exception e)
 			{				
 				log.Error(e.Message);
 			}
-			return builder.ToString().Split('|');
+			return builder.Length == 0 ? new string[0] : builder.ToString().Split('|');
 		}
 
 		public override string[] GetSPList()
@@ -412,18 +413,20 @@ namespace NDO.Provider
 			//首先是取出所有列信息
 			object[] columnRestrictions=new object[4];
 			object[] pkRestrictions=new object[4];
-			object[] fkRestrictions=new object[4];
+			// The foreign-key rowset is restricted by the referenced table first (entries 0-2)
+			// and by the table that owns the key after (3-5): this table's own keys are asked for.
+			object[] fkRestrictions=new object[6];
 			if(IsOracleProvider)
 			{
 				columnRestrictions[1]=DbOwner;
 				// This uses the field rather than the property. It is still set here because
 				// DbOwner was read on the line above.
 				pkRestrictions[1]=dbOwner;
-				fkRestrictions[1]=dbOwner;
+				fkRestrictions[4]=dbOwner;
 			}			
 			columnRestrictions[2]=tableName;
 			pkRestrictions[2]=tableName;
-			fkRestrictions[2]=tableName;
+			fkRestrictions[5]=tableName;
 
 			try
 			{
@@ -463,14 +466,14 @@ namespace NDO.Provider
 				{					
 					foreach(DataRow row in dtSchemaRowset2.Rows)					
 					{
-						TableSchema.ColumnSchema cs=	ts.Columns[row["COLUMN_NAME"] as string];
+						TableSchema.ColumnSchema cs=	ts.Columns[row["FK_COLUMN_NAME"] as string];
 						if(cs!=null && row["FK_COLUMN_NAME"]!=System.DBNull.Value)
 							cs.IsFK=true;
 
-						// This recurses into the referenced table. A table whose foreign key
-						// points back to itself, or a cycle of such tables, keeps recursing
-						// because a schema is only cached by the caller.
-						TableSchema rts=this.GetTableSchema((string)row["PK_TABLE_NAME"]);
+						// This recurses into the referenced table; a key that points back to its
+						// own table uses the schema being built. A cycle through other tables
+						// keeps recursing because a schema is only cached by the caller.
+						TableSchema rts=(string)row["PK_TABLE_NAME"]==tableName ? ts : this.GetTableSchema((string)row["PK_TABLE_NAME"]);
 						//外键指向的表却不存在
 						if(rts==null)
 							continue;
@@ -483,16 +486,19 @@ namespace NDO.Provider
 						}
 					}
 				}
-				// The connection is closed only on success. If an exception is thrown it is
-				// logged, and the partly filled schema is returned uncached.
-				if(NDOManager.CurrentInstance.AutoClose) 
-					NDOManager.CurrentInstance.Close();
-
 			}
 			catch(Exception e)
 			{				
+				// A failure is logged and thrown again: a partly filled schema is not returned.
 				log.Error(e.Message, e);
+				throw;
 			}		
+			finally
+			{
+				// The connection is closed on success and failure alike.
+				if(NDOManager.CurrentInstance.AutoClose) 
+					NDOManager.CurrentInstance.Close();
+			}
 			
 			return ts;
 		}

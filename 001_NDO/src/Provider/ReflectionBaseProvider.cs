@@ -58,7 +58,10 @@ namespace NDO.Provider
 				{
 					if(file.ToLower().EndsWith(".dll"))
 					{
-						Assembly asm=Assembly.LoadFile(file);
+						// A native library is no assembly and cannot hold the driver: it is passed over.
+						Assembly asm;
+						try { asm=Assembly.LoadFile(file); }
+						catch(BadImageFormatException) { continue; }
 						if(SearchProviderType(asm,providerAssemblyName
 												,connectionTypeName
 												,dataParameterTypeName
@@ -117,12 +120,11 @@ namespace NDO.Provider
 
 		#region create the ado.net object
 		/// <summary>
-		/// These templates are static, so they are shared by every subclass in the process. The
-		/// first driver to create one fixes its type for all the others.
+		/// Each provider keeps its own templates, of its own driver's types.
 		/// </summary>
-		private static IDbConnection conn=null;
-		private static IDbCommand cmd=null;
-		private static IDbDataAdapter adp=null;
+		private IDbConnection conn=null;
+		private IDbCommand cmd=null;
+		private IDbDataAdapter adp=null;
 
 		/// <summary>
 		/// 创建连接
@@ -136,7 +138,8 @@ namespace NDO.Provider
 				conn.ConnectionString = this.ConnectionString;
 			}
 			// Each call returns a clone, so callers never share the template instance itself. The
-			// template is shared by every provider, so each clone takes this provider's string.
+			// provider's string may have changed since the template was made, so each clone takes
+			// the current one.
 			IDbConnection clone = (conn as ICloneable).Clone() as IDbConnection;
 			clone.ConnectionString = this.ConnectionString;
 			return clone;

@@ -35,7 +35,7 @@ namespace NDO.Provider
         /// <summary>
         /// 获取所有存储过程的信息
         /// </summary>
-        private const string SqlForAllProcedures = "select a.SPECIFIC_SCHEMA as Owner,a.SPECIFIC_NAME as SpName from INFORMATION_SCHEMA.PARAMETERS a inner join INFORMATION_SCHEMA.ROUTINES b on a.SPECIFIC_NAME =b.SPECIFIC_NAME where a.SPECIFIC_NAME not like 'dt_%' and b.ROUTINE_TYPE ='PROCEDURE' order by a.SPECIFIC_NAME";
+        private const string SqlForAllProcedures = "select a.SPECIFIC_SCHEMA as Owner,a.SPECIFIC_NAME as SpName from INFORMATION_SCHEMA.ROUTINES a where a.SPECIFIC_NAME not like 'dt_%' and a.ROUTINE_TYPE ='PROCEDURE' order by a.SPECIFIC_NAME";
 
         /// <summary>
         /// 获取数据库中所有表的主键
@@ -448,7 +448,7 @@ namespace NDO.Provider
                 case "float":
                     return DbType.Decimal;
                 case "image":
-                    return DbType.Byte;
+                    return DbType.Binary;
                 case "int":
                     return DbType.Int32;
                 case "money":
@@ -482,7 +482,7 @@ namespace NDO.Provider
                 case "uniqueidentifier":
                     return DbType.Guid;
                 case "varbinary":
-                    return DbType.Byte;
+                    return DbType.Binary;
                 case "varchar":
                     return DbType.String;
                 default:
@@ -567,10 +567,11 @@ namespace NDO.Provider
         public override DbSchema GetDbSchema()
         {
             DbSchema ds = new DbSchema(connectionString);
+            NDO.IDbManager dbMgr = null;
             try
             {
                 NDO.INDOManager mgr = NDOManager.GetInstance(this);
-                NDO.IDbManager dbMgr = mgr;
+                dbMgr = mgr;
                 // AutoClose is turned off so that one open connection serves every statement
                 // below. This includes the DeriveParameters calls in GetSPs, which need the
                 // connection open.
@@ -588,12 +589,17 @@ namespace NDO.Provider
                 log.Info("------------加载存储过程-------------");
                 ds.Procedures = GetSPs(mgr, ds);
                 log.Info("------------加载数据库Schema完成-----");
-                dbMgr.Close();
             }
             catch (Exception ex)
             {
                 // Any failure is only logged, and the partly filled schema is still returned.
                 log.Error(ex.Message, ex);
+            }
+            finally
+            {
+                // AutoClose is off, so the connection is closed here, on failure as well.
+                if (dbMgr != null)
+                    dbMgr.Close();
             }
 
             return ds;
@@ -1084,22 +1090,27 @@ namespace NDO.Provider
         {
             ProcedureSchema p = new ProcedureSchema();
             p.Name = spName;
+            IDbCommand cmd = null;
             try
             {
-                IDbCommand cmd = CreateConnection().CreateCommand();
+                cmd = CreateConnection().CreateCommand();
 
                 cmd.CommandText = p.Name;
                 cmd.CommandType = CommandType.StoredProcedure;
                 // DeriveParameters asks the server for the parameter list, so the connection made
-                // from connectionString is opened first and closed afterwards.
+                // from connectionString is opened first and closed afterwards, also on failure.
                 cmd.Connection.Open();
                 DeriveParameters(cmd);
                 LoadParameters(cmd, p);
-                cmd.Connection.Close();
             }
             catch (Exception ex)
             {
                 log.Error(ex.Message, ex);
+            }
+            finally
+            {
+                if (cmd != null)
+                    cmd.Connection.Dispose();
             }
             return p;
         }
@@ -1176,7 +1187,8 @@ namespace NDO.Provider
         public override string GetForeignKeyTableName(string fkColumnName)
         {
             object o = NDOManager.GetInstance(this).CreateStatement(GET_TABLE_SQL).MakeInParam("columnName",fkColumnName).GetScalar();
-            return o.ToString();
+            // A column that is no table's key gives no row, and so no table name.
+            return o == null ? null : o.ToString();
         }
 
         #endregion
@@ -1194,10 +1206,12 @@ namespace NDO.Provider
             }
             // currentPageIndex is zero-based. Page 2 with pageSize 10 gives startIndex 20, so the
             // inner query takes the first 20 keys in the given order. MAX picks the largest of
-            // them, and the outer TOP 10 returns the rows whose key is greater than that value.
+            // them, and the outer TOP 10 returns the rows whose key is greater than that value;
+            // in DESC order MIN picks the smallest and the rows below it follow.
             int startIndex = currentPageIndex * pageSize;
-            string sql = @"SELECT TOP {0} *  FROM {1} WHERE {2} > (SELECT MAX({2}) FROM ( SELECT TOP {3} {2} FROM {1} ORDER BY {2} {4}) AS TMP) ORDER BY {2} {4}";
-            return string.Format(sql, pageSize.ToString(), tableName, primaryKeyName, startIndex.ToString(), orderBy);
+            bool desc = ("" + orderBy).Trim().ToUpper() == "DESC";
+            string sql = @"SELECT TOP {0} *  FROM {1} WHERE {2} {5} (SELECT {6}({2}) FROM ( SELECT TOP {3} {2} FROM {1} ORDER BY {2} {4}) AS TMP) ORDER BY {2} {4}";
+            return string.Format(sql, pageSize.ToString(), tableName, primaryKeyName, startIndex.ToString(), orderBy, desc ? "<" : ">", desc ? "MIN" : "MAX");
         }
 
         public override string GenerateSqlForPageBySql(string sql, int currentPageIndex, int pageSize, string primaryKeyName, string orderBy)
@@ -1212,8 +1226,10 @@ namespace NDO.Provider
             int startIndex = currentPageIndex * pageSize;
             // The caller's query is nested three times, as TMP, TMP2 and TMP3. It must therefore
             // be valid as a derived table and must return the column named by primaryKeyName.
-            string pageSql = @"SELECT TOP {0} *  FROM ( {1} ) AS TMP WHERE TMP.{2} > (SELECT MAX(TMP3.{2}) FROM ( SELECT TOP {3} TMP2.{2} FROM ( {1} ) AS TMP2 ORDER BY TMP2.{2} {4}) AS TMP3) ORDER BY TMP.{2} {4}";
-            return string.Format(pageSql, pageSize.ToString(), sql, primaryKeyName, startIndex.ToString(), orderBy);
+            // DESC order compares with < and MIN, as for tables.
+            bool desc = ("" + orderBy).Trim().ToUpper() == "DESC";
+            string pageSql = @"SELECT TOP {0} *  FROM ( {1} ) AS TMP WHERE TMP.{2} {5} (SELECT {6}(TMP3.{2}) FROM ( SELECT TOP {3} TMP2.{2} FROM ( {1} ) AS TMP2 ORDER BY TMP2.{2} {4}) AS TMP3) ORDER BY TMP.{2} {4}";
+            return string.Format(pageSql, pageSize.ToString(), sql, primaryKeyName, startIndex.ToString(), orderBy, desc ? "<" : ">", desc ? "MIN" : "MAX");
         }
 
         #endregion
