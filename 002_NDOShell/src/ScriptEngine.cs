@@ -36,9 +36,10 @@ namespace NDO.Shell
 
 			private byte[] Read(string filename)
 			{
-				System.IO.FileStream fs = new System.IO.FileStream(filename,System.IO.FileMode.Open);
-				System.IO.BinaryReader br = new System.IO.BinaryReader(fs);
-				return br.ReadBytes((int)fs.Length);
+				// The reader closes the file once it is read.
+				using (System.IO.FileStream fs = new System.IO.FileStream(filename,System.IO.FileMode.Open))
+				using (System.IO.BinaryReader br = new System.IO.BinaryReader(fs))
+					return br.ReadBytes((int)fs.Length);
 			}
 
 			public void LoadFrom(string pefile,string pdbfile)
@@ -142,8 +143,8 @@ namespace NDO.Shell
 					// site.Error is set by OnCompilerError whenever IsCompiled is still false
 					// after Compile.
 					string mess = "Error on line " + Error.Line + ", col " + 
-						Error.EndColumn +
-						"\r\n" + Error.LineText + "\r" + Error.Description;
+						Error.StartColumn +
+						"\r\n" + Error.LineText + "\r\n" + Error.Description;
 					throw new ScriptCompileException(mess);
 				}
 				engine.Run();

@@ -22,7 +22,7 @@ namespace NDO.Shell
     
 		/// <summary>
 		/// The first element of the root is the VB template and the next sibling is the JScript
-		/// one. Any failure leaves both null.
+		/// one. A file that is missing or malformed is logged and fails the class's first use.
 		/// </summary>
 		static ScriptShell()
 		{
@@ -44,7 +44,11 @@ namespace NDO.Shell
 					jsTemplate = jst;
 				}
 			}
-			catch {}
+			catch (Exception e)
+			{
+				log.Error(e.Message, e);
+				throw;
+			}
 		}
 
 		protected ScriptLanguageType languageType = ScriptLanguageType.vb;
@@ -125,14 +129,15 @@ namespace NDO.Shell
 				if (log.IsDebugEnabled) log.Debug(o);
 				result = o;
 			}
-			catch(System.Exception e)
+			catch(System.Exception)
 			{
-				throw e;
+				throw;
             }
 			finally
 			{
-				// The engine is closed on success and failure alike. Each Invoke builds a new one.
-				shell.Close();
+				// The engine is closed on success and failure alike. Each Invoke builds a new one;
+				// there is none yet when the first one failed before building it.
+				if (shell != null) shell.Close();
 			}
             return result;
 		}

@@ -49,7 +49,7 @@ namespace NDO.Shell
 				// A reference element without a location attribute causes a NullReferenceException
 				// here.
 				string v = node.Attributes["location"].Value;
-				if (v == null || v.Trim() == "") new System.ArgumentNullException("location required");
+				if (v == null || v.Trim() == "") throw new System.ArgumentNullException("location required");
 				// Paths are kept as written. They are resolved to full paths only when the shell
 				// loads them.
 				config.References.Add(v);

@@ -49,7 +49,7 @@ namespace Microsoft.Vsa
     public interface IVsaError
     {
         int Line { get; }
-        int EndColumn { get; }
+        int StartColumn { get; }
         string LineText { get; }
         string Description { get; }
     }

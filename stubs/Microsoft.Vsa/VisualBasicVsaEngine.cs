@@ -80,7 +80,7 @@ namespace Microsoft.VisualBasic.Vsa
                     // Lines after the injected WithEvents lines keep the numbers of the script.
                     if (tree >= 0 && tree < injected.Count && line >= injected[tree][0])
                         line -= injected[tree][1];
-                    if (!Site.OnCompilerError(new VsaError(line + 1, span.EndLinePosition.Character + 1, text, d.GetMessage())))
+                    if (!Site.OnCompilerError(new VsaError(line + 1, span.StartLinePosition.Character + 1, text, d.GetMessage())))
                         break;
                 }
                 return null;

@@ -74,19 +74,19 @@ namespace Microsoft.Vsa
 
     public class VsaError : IVsaError
     {
-        private readonly int line, endColumn;
+        private readonly int line, startColumn;
         private readonly string lineText, description;
 
-        public VsaError(int line, int endColumn, string lineText, string description)
+        public VsaError(int line, int startColumn, string lineText, string description)
         {
             this.line = line;
-            this.endColumn = endColumn;
+            this.startColumn = startColumn;
             this.lineText = lineText;
             this.description = description;
         }
 
         public int Line { get { return line; } }
-        public int EndColumn { get { return endColumn; } }
+        public int StartColumn { get { return startColumn; } }
         public string LineText { get { return lineText; } }
         public string Description { get { return description; } }
     }

@@ -118,12 +118,22 @@ namespace NDO.Tests
             Assert.Equal("\t", shell.Invoke("Return NDO.Cons.NewLineTab.Substring(NDO.Cons.NewLine.Length)"));
 
             ScriptCompileException ex = Assert.Throws<ScriptCompileException>(() => new ScriptShell().Invoke("Return nothere + 1"));
-            Assert.Contains("Error on line 9", ex.Message);
-            Assert.Contains("Return nothere + 1", ex.Message);
+            Assert.StartsWith("Error on line 9, col 16\r\n        Return nothere + 1\r\n", ex.Message);
+            // A failure while running keeps the place where it was raised.
+            Exception thrown = Assert.ThrowsAny<Exception>(() => new ScriptShell().Invoke("Throw New System.InvalidOperationException(\"x\")"));
+            Assert.Contains("ScriptEngine.Invoke", thrown.StackTrace);
 
             ScriptShell js = new ScriptShell();
             js.LanguageType = ScriptLanguageType.js;
             Assert.Contains("JScript", Assert.Throws<ScriptCompileException>(() => js.Invoke("return 1;")).Message);
+        }
+
+        [Fact]
+        public void VsaSectionNeedsEachLocation()
+        {
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.LoadXml("<vsa><reference location=\"NDO.dll\" /><reference location=\" \" /></vsa>");
+            Assert.Throws<ArgumentNullException>(() => new ScriptShellHandler().Create(null, null, doc.DocumentElement));
         }
 
         [Fact]
