@@ -14,10 +14,10 @@ namespace NDO.Tools
         {
             switch (type)
             {
-                // SByte maps to byte, so negative values do not fit the generated type.
                 case DbType.Byte:
-                case DbType.SByte:
                     return "byte";
+                case DbType.SByte:
+                    return "sbyte";
                 case DbType.Boolean:
                     return "bool";
                 case DbType.Binary:

@@ -51,8 +51,8 @@ namespace NDO.Tools
             Generator gener = null;
             lock (objLock)
             {
-                // gener is a fresh local, so this is always true and every caller entering the
-                // lock creates and caches a new instance, replacing any stored one.
+                // Another caller may have created it while this one waited for the lock.
+                gener = Caches[providerName] as Generator;
                 if (gener == null)
                 {
                     gener = ProviderFactory.CreateProvider("generator", providerName) as Generator;

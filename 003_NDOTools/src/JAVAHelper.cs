@@ -8,7 +8,8 @@ namespace NDO.Tools
     {
         /// <summary>
         /// Maps a column DbType to the type name written into generated Java source; unlisted types
-        /// fall back to "String".
+        /// fall back to "String". Like Date (java.util), BigDecimal, BigInteger (java.math) and UUID
+        /// (java.util) are imported by the template.
         /// </summary>
         public string DbTypeToJava(DbType type)
         {
@@ -24,7 +25,7 @@ namespace NDO.Tools
                 case DbType.Decimal:
                 case DbType.Currency:
                 case DbType.VarNumeric:
-                    return "decimal";
+                    return "BigDecimal";
                 // All date and time kinds share one "Date" type.
                 case DbType.Time:
                 case DbType.Date:
@@ -33,7 +34,7 @@ namespace NDO.Tools
                 case DbType.Double:
                     return "double";
                 case DbType.Guid:
-                    return "Guid";
+                    return "UUID";
                 case DbType.Int16:
                     return "short";
                 case DbType.Int32:
@@ -46,15 +47,16 @@ namespace NDO.Tools
                 case DbType.String:
                     return "String";
                 case DbType.Object:
-                    return "object";
+                    return "Object";
                 case DbType.Single:
                     return "float";
+                // Java has no unsigned types: each takes the next wider signed one.
                 case DbType.UInt16:
-                    return "ushort";
+                    return "int";
                 case DbType.UInt32:
-                    return "uint";
+                    return "long";
                 case DbType.UInt64:
-                    return "ulong";
+                    return "BigInteger";
                 default:
                     return "String";
             }

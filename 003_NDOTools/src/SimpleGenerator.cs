@@ -34,8 +34,7 @@ namespace NDO.Tools
         }
 
         /// <summary>
-        /// Init replaces this default with the configured outExtensionName, which is null when that
-        /// key is absent.
+        /// Init replaces this default with the configured outExtensionName when that key is given.
         /// </summary>
         private string extensionName = ".cs";
         public string ExtensionName
@@ -90,8 +89,9 @@ namespace NDO.Tools
                     }
                     catch (Exception ex)
                     {
-                        // A helper type that cannot be loaded or created is only logged and
-                        // replaced by CSHelper, so generation continues with C# mappings.
+                        // A helper type that cannot be loaded or created is logged in LogInfo,
+                        // which a run then adds its own log to, and replaced by CSHelper, so
+                        // generation continues with C# mappings.
                         LogInfo += ex.Message;
                         helper = new CSHelper();
                     }
@@ -107,7 +107,8 @@ namespace NDO.Tools
             templateName = Generator.TemplatePath + p["templateName"];
             outDir = p["outDir"];
             helperName = p["helper"];
-            extensionName = p["outExtensionName"];
+            if (p["outExtensionName"] != null)
+                extensionName = p["outExtensionName"];
             vs = new NVelocityShell(templateName);
             // Every provider setting becomes a template variable under its own key, so templates
             // can read custom settings directly.
@@ -121,6 +122,7 @@ namespace NDO.Tools
         public override string GeneratePreviewCode(string[] tbNames)
         {
             StringWriter log = this.GetLog();
+            LogInfo = null;
             log.WriteLine("Generating Preview Code .......");
             ArrayList list = new ArrayList(tbNames.Length);
             // Names not in the table list are treated as views.
@@ -145,7 +147,7 @@ namespace NDO.Tools
             vs.Put("helper", Helper);
             string result = vs.Invoke();
             log.WriteLine("Generate Done!");
-            LogInfo = log.ToString();
+            LogInfo += log.ToString();
             this.CloseLog(log);
             return result;
         }
@@ -162,6 +164,7 @@ namespace NDO.Tools
                 return;
             }
             object tableSchema = null;
+            LogInfo = null;
             log.WriteLine("Generating Code .......");
 
             foreach (string name in tbNames)
@@ -189,7 +192,7 @@ namespace NDO.Tools
                 log.WriteLine("\t" + this.GetOutFileName(name));
             }
             log.WriteLine("Generate Done!");
-            LogInfo = log.ToString();
+            LogInfo += log.ToString();
             this.CloseLog(log);
         }
     }

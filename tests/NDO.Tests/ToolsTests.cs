@@ -33,8 +33,13 @@ namespace NDO.Tests
 
             SimpleGenerator fallback = (SimpleGenerator)Generator.GetInstance("nohelper");
             Assert.Equal("JAVA", fallback.OutLanguage);
-            Assert.IsType<CSHelper>(fallback.Helper);
+            // The helper that does not load is named in the run's log.
+            fallback.GeneratePreviewCode(new[] { "gt_a" });
             Assert.Contains("No.Such.Helper", fallback.LogInfo);
+            Assert.Contains("Generate Done!", fallback.LogInfo);
+            Assert.IsType<CSHelper>(fallback.Helper);
+            // Without outExtensionName the files keep the default extension.
+            Assert.Equal(".cs", ((SimpleGenerator)Generator.GetInstance("blank")).ExtensionName);
         }
 
         [Fact]
@@ -83,6 +88,7 @@ namespace NDO.Tests
             Assert.Equal("public string UserName\n\t\t{\n\t\t\tget { return userName;}\n\t\t\tset { userName = value;} \n\t\t}", cs.Property(col));
             Assert.Equal("得到或设置 UserName", cs.PropComment(col));
             Assert.Equal("float", cs.DbTypeToCS(DbType.Single));
+            Assert.Equal("sbyte", cs.DbTypeToCS(DbType.SByte));
             Assert.Equal("getUserInfo", cs.PrefixAndSuffix("user", "get", "info"));
 
             JavaHelper java = new JavaHelper();
@@ -91,6 +97,11 @@ namespace NDO.Tests
             Assert.Contains("public String getUserName()", java.Getter(col));
             Assert.Contains("public void setUserName(String userName)", java.Setter(col));
             Assert.Contains("this.userName = userName;", java.Setter(col));
+            // Only types that Java has.
+            Assert.Equal("BigDecimal", java.DbTypeToJava(DbType.Decimal));
+            Assert.Equal("UUID", java.DbTypeToJava(DbType.Guid));
+            Assert.Equal("Object", java.DbTypeToJava(DbType.Object));
+            Assert.Equal("long", java.DbTypeToJava(DbType.UInt32));
 
             string link = "$htmlHelper.LinkTo(\"Delete\",\"user\",\"delete\",$u.ID)";
             Assert.Equal(link, new RailHelper().LinkToDelete("user", "u"));
