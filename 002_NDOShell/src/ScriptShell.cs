@@ -22,7 +22,8 @@ namespace NDO.Shell
     
 		/// <summary>
 		/// The first element of the root is the VB template and the next sibling is the JScript
-		/// one. A file that is missing or malformed is logged and fails the class's first use.
+		/// one. A failure is logged; when not even the VB template was read, it also fails the
+		/// class's first use.
 		/// </summary>
 		static ScriptShell()
 		{
@@ -47,7 +48,7 @@ namespace NDO.Shell
 			catch (Exception e)
 			{
 				log.Error(e.Message, e);
-				throw;
+				if (vbTemplate == null) throw;
 			}
 		}
 
