@@ -342,6 +342,9 @@ namespace NDO.Impl
 		/// </summary>
 		protected virtual void PrepareCommand( )
 		{
+			// A ByParams call given null leaves no dictionary: the statement gets a new one, which
+			// the execution's finally clears and later calls fill.
+			if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 			//查询语句总得有吧.
 			ArgumentValidation.CheckForEmptyString( cmd.CommandText , "CommandText" ) ;
 
@@ -399,6 +402,8 @@ namespace NDO.Impl
 		protected virtual IDbDataAdapter PrepareAdapter( )
 		{
 			IDbDataAdapter da = null;
+			// As in PrepareCommand, which a provider without an adapter never reaches.
+			if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 
 			try
 			{
@@ -544,9 +549,7 @@ namespace NDO.Impl
 				// therefore supply its parameters again.
 				cmd.Parameters.Clear( );
 				// When parameters was replaced by a caller's dictionary through a ByParams
-				// overload, this clears the caller's own dictionary. A ByParams call given null
-				// leaves no dictionary, so the statement gets a new one for its later calls.
-				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
+				// overload, this clears the caller's own dictionary.
 				parameters.Clear() ;
 			}
 
@@ -702,7 +705,6 @@ namespace NDO.Impl
 				// open. Output parameter values are therefore not readable through cmd after this
 				// call.
 				cmd.Parameters.Clear( );
-				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 			
@@ -788,7 +790,6 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
-				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 			
@@ -837,7 +838,6 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
-				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 			
@@ -1002,7 +1002,6 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
-				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 			
@@ -1238,7 +1237,6 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
-				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 			
@@ -1336,7 +1334,6 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
-				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 		}
@@ -1434,7 +1431,6 @@ namespace NDO.Impl
 			finally
 			{
 				cmd.Parameters.Clear( );
-				if ( parameters == null ) parameters = Hashtable.Synchronized( new Hashtable( ) ) ;
 				parameters.Clear() ;
 			}
 		}
