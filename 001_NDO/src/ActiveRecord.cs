@@ -617,19 +617,12 @@ namespace NDO
 			if (tb == null || tb.Rows.Count <0 )
 				return null;
 			IList list = new ArrayList();
-			try
-			{
-				ActiveRecord r;
-				foreach(DataRow dr in tb.Rows){
-					r = Activator.CreateInstance(this.GetType()) as ActiveRecord;
-					r.Load(dr);
-					list.Add(r);
-				}
-			}
-			catch
-			{
-				// A row that fails to load ends the call with its error, not with a shorter list.
-				throw;
+			// A row that fails to load ends the call with its error, not with a shorter list.
+			ActiveRecord r;
+			foreach(DataRow dr in tb.Rows){
+				r = Activator.CreateInstance(this.GetType()) as ActiveRecord;
+				r.Load(dr);
+				list.Add(r);
 			}
 			return list; 
 		}

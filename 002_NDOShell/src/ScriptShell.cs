@@ -130,10 +130,6 @@ namespace NDO.Shell
 				if (log.IsDebugEnabled) log.Debug(o);
 				result = o;
 			}
-			catch(System.Exception)
-			{
-				throw;
-            }
 			finally
 			{
 				// The engine is closed on success and failure alike. Each Invoke builds a new one;
