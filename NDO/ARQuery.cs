@@ -61,7 +61,7 @@ namespace NDO
 
             else if (where != null) commandText = SelectWhereBuild();
 
-            else if (!Condition.Equals(conditon, null) && !String.IsNullOrEmpty(conditon.GenerateSqlString())) commandText = SelectCondtionBuild();
+            else if (!Condition.Equals(conditon, null) && !String.IsNullOrEmpty(conditon.GenerateSqlString())) commandText = SelectConditionBuild();
 
             else commandText = SelectSimpleBuild();
 
@@ -149,7 +149,7 @@ namespace NDO
             return ValidateParamToken(stbSQL.ToString()); ;
         }
 
-        private string SelectCondtionBuild()
+        private string SelectConditionBuild()
         {
             System.Text.StringBuilder stbSQL = new System.Text.StringBuilder("SELECT ").Append(Cons.NewLineTab).Append(Table.strColumns).Append(Environment.NewLine)
             .Append("FROM").Append(Cons.NewLineTab).Append(Quote(Table.Name)).Append(Environment.NewLine)

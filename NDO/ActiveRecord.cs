@@ -182,7 +182,7 @@ namespace NDO
 			return(info);
 		}
 
-		#region Proeprty -isNew ,-isDirty
+		#region Property -isNew ,-isDirty
 
 		public bool IsNew
 		{

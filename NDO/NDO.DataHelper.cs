@@ -392,7 +392,7 @@ namespace NDO
             return PopulateObjectArray(reader, objType, true);
         }
         #endregion
-        #region FillobjectSet
+        #region FillObjectSet
         /// <summary>
         /// fill a objects to a existed list from a IDataReader
         /// </summary>
@@ -575,31 +575,31 @@ namespace NDO
         /// <returns>New object.</returns>
         public static object CloneObject(object ObjectToClone)
         {
-            object IarrayList = null;
+            object clonedObject = null;
             try
             {
                 // Needs a public parameterless constructor. Only settable properties are copied.
-                IarrayList = Activator.CreateInstance(ObjectToClone.GetType(), null);
+                clonedObject = Activator.CreateInstance(ObjectToClone.GetType(), null);
                 ReflectionInfo reflection = ReflectionInfo.GetInstance(ObjectToClone.GetType());
                 PropertyInfo[] objProperties = reflection.SetterProperties;
-                Type intefaceType; //System.ICloneable
+                Type interfaceType; //System.ICloneable
                 foreach (PropertyInfo p in objProperties)
                 {
                     // Cloneable property values are cloned. All other values are copied by
                     // reference.
-                    intefaceType = p.PropertyType.GetInterface("ICloneable", true);
-                    if (intefaceType != null)
+                    interfaceType = p.PropertyType.GetInterface("ICloneable", true);
+                    if (interfaceType != null)
                     {
                         ICloneable ItemValue = (ICloneable)p.GetValue(ObjectToClone, null);
-                        p.SetValue(IarrayList, ItemValue == null ? null : ItemValue.Clone(), null);
+                        p.SetValue(clonedObject, ItemValue == null ? null : ItemValue.Clone(), null);
                     }
-                    else p.SetValue(IarrayList, p.GetValue(ObjectToClone, null), null);
+                    else p.SetValue(clonedObject, p.GetValue(ObjectToClone, null), null);
 
                     //array
-                    intefaceType = p.PropertyType.GetInterface("IEnumerable", true);
+                    interfaceType = p.PropertyType.GetInterface("IEnumerable", true);
                     // Collections also get per-element cloning. This works on the collection
                     // already assigned to the copy; a null collection has nothing to clone.
-                    if (intefaceType != null && p.GetValue(ObjectToClone, null) != null)
+                    if (interfaceType != null && p.GetValue(ObjectToClone, null) != null)
                     {
                         IEnumerable enumerableValue = (IEnumerable)p.GetValue(ObjectToClone, null);
                         Type IListType = p.PropertyType.GetInterface("IList", true);
@@ -610,20 +610,19 @@ namespace NDO
                             // Elements are written back by position into the copy's list.
                             // Non-cloneable elements stay as they are. A list that is not
                             // cloneable itself was copied by reference, so the copy gets its own.
-                            IList iList = (IList)p.GetValue(IarrayList, null);
+                            IList iList = (IList)p.GetValue(clonedObject, null);
                             if (iList == enumerableValue)
                             {
                                 iList = (IList)Activator.CreateInstance(iList.GetType());
                                 foreach (Object element in enumerableValue) iList.Add(element);
-                                p.SetValue(IarrayList, iList, null);
+                                p.SetValue(clonedObject, iList, null);
                             }
                             foreach (Object element in enumerableValue)
                             {
-                                Object subValue = element;
-                                intefaceType = subValue.GetType().GetInterface("ICloneable", true);
-                                if (intefaceType != null)
+                                interfaceType = element.GetType().GetInterface("ICloneable", true);
+                                if (interfaceType != null)
                                 {
-                                    ICloneable subItem = (ICloneable)subValue;
+                                    ICloneable subItem = (ICloneable)element;
                                     iList[i] = subItem.Clone();
                                 }
                                 i++;
@@ -631,26 +630,25 @@ namespace NDO
                         }
                         else if (IDictionaryType != null)
                         {
-                            IDictionary iDictionary = (IDictionary)p.GetValue(IarrayList, null);
+                            IDictionary iDictionary = (IDictionary)p.GetValue(clonedObject, null);
                             if (iDictionary == enumerableValue)
                             {
                                 iDictionary = (IDictionary)Activator.CreateInstance(iDictionary.GetType());
                                 foreach (DictionaryEntry element in (IDictionary)enumerableValue) iDictionary.Add(element.Key, element.Value);
-                                p.SetValue(IarrayList, iDictionary, null);
+                                p.SetValue(clonedObject, iDictionary, null);
                             }
                             i = 0;
                             // Read through IDictionary, whose entries are DictionaryEntry for generic
                             // dictionaries too.
                             foreach (DictionaryEntry element in (IDictionary)enumerableValue)
                             {
-                                DictionaryEntry item = element;
-                                intefaceType = item.Value.GetType().GetInterface("ICloneable", true);
-                                if (intefaceType != null)
+                                interfaceType = element.Value.GetType().GetInterface("ICloneable", true);
+                                if (interfaceType != null)
                                 {
-                                    ICloneable subItem = (ICloneable)item.Value;
+                                    ICloneable subItem = (ICloneable)element.Value;
                                     // Only dictionary values are cloned. Keys are shared between
                                     // the original and the copy.
-                                    iDictionary[item.Key] = subItem.Clone();
+                                    iDictionary[element.Key] = subItem.Clone();
                                 }
                                 i++;
                             }
@@ -658,7 +656,7 @@ namespace NDO
                     }
 
                 }
-                return IarrayList;
+                return clonedObject;
             }
             catch (Exception ex)
             {

@@ -262,7 +262,7 @@ namespace NDO
 				int size,
 				int scale,
 				int precision,
-				bool isNullabe
+				bool isNullable
 				)
 			{
 				this.proc=proc;
@@ -273,7 +273,7 @@ namespace NDO
 				this.size=size;
 				this.scale=scale;
 				this.precision=precision;
-				this.isNullable=isNullabe;
+				this.isNullable=isNullable;
 			}
 
 			#endregion

@@ -80,7 +80,7 @@ namespace NDO
                 throw new ArgumentNullException("tableName", "表名不允许为空！");
             this.tableName = tableName;
             this.Db = NDOManager.Instance;
-            this.provider = ((IDbManager)Db).DBProvider;
+            this.provider = Db.DBProvider;
 
             this.table = provider.GetTableSchema(tableName);
             filterParser = new FilterParser(this.table, this.provider);
@@ -112,7 +112,7 @@ namespace NDO
 
             this.Db = (db == null) ? NDOManager.Instance : db;
 
-            this.provider = ((IDbManager)this.Db).DBProvider;
+            this.provider = this.Db.DBProvider;
             this.table = provider.GetTableSchema(tableName);
             filterParser = new FilterParser(this.table, this.provider);
             this.stmt = this.Db.CreateStatement();
@@ -140,7 +140,7 @@ namespace NDO
             this.table = table;
 
             this.Db = (db == null) ? NDOManager.Instance : db;
-            this.provider = ((IDbManager)this.Db).DBProvider;
+            this.provider = this.Db.DBProvider;
 
             filterParser = new FilterParser(this.table, this.provider);
             this.stmt = this.Db.CreateStatement();
@@ -204,8 +204,8 @@ namespace NDO
             foreach (DictionaryEntry de in this.Params)
             {
                 string key = de.Key.ToString();
-                string orignKey = key.StartsWith("@") ? key : "@" + key;
-                sql = sql.Replace(orignKey, this.provider.GetNamedParameter(key));
+                string originKey = key.StartsWith("@") ? key : "@" + key;
+                sql = sql.Replace(originKey, this.provider.GetNamedParameter(key));
             }
             return sql;
         }
@@ -677,9 +677,9 @@ namespace NDO
             return provider.NamedPrefix + name;
         }
 
-        public Query AddParam(string parmaName, Object value)
+        public Query AddParam(string paramName, Object value)
         {
-            this.parameters.Add(parmaName, value);
+            this.parameters.Add(paramName, value);
             return this;
         }
 
@@ -937,7 +937,7 @@ namespace NDO
         {
             // Paging orders by the first primary-key column, ascending. The table schema must
             // therefore define a key.
-            this.stmt.CommandText = this.commandText = ((IDbManager)Db).DBProvider.GenerateSqlForPageBySql(this.GenerateSelectSql(), currentPageIndex, pageSize, this.Table.key.Columns[0].Name, "ASC");
+            this.stmt.CommandText = this.commandText = Db.DBProvider.GenerateSqlForPageBySql(this.GenerateSelectSql(), currentPageIndex, pageSize, this.Table.key.Columns[0].Name, "ASC");
             Debug.WriteLine("");
             Debug.WriteLine(this.stmt.CommandText);
             return commandText;
@@ -950,7 +950,7 @@ namespace NDO
         public string GenerateSqlForPage(string keyName, int currentPageIndex, int pageSize)
         {
             // Same as the key-based overload, but orders by the given column, ascending.
-            this.stmt.CommandText = this.commandText = ((IDbManager)Db).DBProvider.GenerateSqlForPageBySql(this.GenerateSelectSql(), currentPageIndex, pageSize, keyName, "ASC");
+            this.stmt.CommandText = this.commandText = Db.DBProvider.GenerateSqlForPageBySql(this.GenerateSelectSql(), currentPageIndex, pageSize, keyName, "ASC");
             Debug.WriteLine("");
             Debug.WriteLine(this.stmt.CommandText);
             return commandText;

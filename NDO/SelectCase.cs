@@ -113,7 +113,7 @@ namespace NDO
 
 		#region private methods
 		//Parse 的时候，准备注入ColumnSchema，自动为它添加符合类型的单引号
-		private void PrepareColuumnSchema()
+		private void PrepareColumnSchema()
 		{
 			TableSchema tableSchema = null;
 
@@ -125,20 +125,18 @@ namespace NDO
 				//这里的TableName 是联查中的表名，需要通过连表的方法获得ColumnSchema
 			{
 				
-				Join jn;
 				foreach(Join j in query.Joins)
 				{
-					jn = j;
-					if(this.tableName == jn.Table || this.tableName == jn.alias)
+					if(this.tableName == j.Table || this.tableName == j.alias)
 					{
 						try
 						{
-							tableSchema = query.Provider.GetTableSchema(jn.Table);
+							tableSchema = query.Provider.GetTableSchema(j.Table);
 							break;
 						}
 						catch
 						{
-							throw new System.Exception("join 关联的表名"+jn.Table +"不正确");
+							throw new System.Exception("join 关联的表名"+j.Table +"不正确");
 						}
 					}
 				}
@@ -171,7 +169,7 @@ namespace NDO
 				if(this.isIgnoreCase)
 					this.sb.Append(")");
 	
-				this.PrepareColuumnSchema();
+				this.PrepareColumnSchema();
 
 				this.when.Parse();
 				if(this.alias != null && this.alias.Trim()!="")

@@ -37,7 +37,7 @@ namespace NDO
 		private System.Collections.ArrayList hasRelation=new System.Collections.ArrayList ();
 		#endregion
 
-		#region Constructononor
+		#region Constructor
 
 		public TableSchema()
 		{

@@ -445,10 +445,10 @@ namespace NDO.Provider
 				}				
 
 				//获取该表的主键信息
-				DataTable dtSchemaRowset1=Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Primary_Keys,pkRestrictions);
-				if(dtSchemaRowset1!=null && dtSchemaRowset1.Rows.Count>0)
+				DataTable dtPKs=Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Primary_Keys,pkRestrictions);
+				if(dtPKs!=null && dtPKs.Rows.Count>0)
 				{					
-					foreach(DataRow row in dtSchemaRowset1.Rows)
+					foreach(DataRow row in dtPKs.Rows)
 					{
 						// Primary-key rows whose column was not found among the table's columns
 						// are ignored.
@@ -461,10 +461,10 @@ namespace NDO.Provider
 					}
 				}			
 				//获取该表的外键信息
-				DataTable dtSchemaRowset2=Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Foreign_Keys,fkRestrictions);
-				if(dtSchemaRowset2!=null && dtSchemaRowset2.Rows.Count>0)
+				DataTable dtFKs=Connection.GetOleDbSchemaTable(OleDbSchemaGuid.Foreign_Keys,fkRestrictions);
+				if(dtFKs!=null && dtFKs.Rows.Count>0)
 				{					
-					foreach(DataRow row in dtSchemaRowset2.Rows)					
+					foreach(DataRow row in dtFKs.Rows)					
 					{
 						TableSchema.ColumnSchema cs=	ts.Columns[row["FK_COLUMN_NAME"] as string];
 						if(cs!=null && row["FK_COLUMN_NAME"]!=System.DBNull.Value)

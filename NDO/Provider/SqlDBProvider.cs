@@ -22,7 +22,7 @@ namespace NDO.Provider
         /// </summary>
         static Hashtable Caches = new Hashtable();
 
-        #region Table Infomation Sql
+        #region Table Information Sql
         /// <summary>
         /// 获取所有表的信息
         /// </summary>
@@ -280,9 +280,9 @@ namespace NDO.Provider
         {
             SqlParameter param = (SqlParameter)CreateParameter(paramName);
             param.Direction = direction;
-            // -2 means no size was given. Size is then left unset, and SqlClient takes the size
-            // from the value.
-            if (size != -2)
+            // DefaultSizeValue means no size was given. Size is then left unset, and SqlClient
+            // takes the size from the value.
+            if (size != NDOParameter.DefaultSizeValue)
                 param.Size = size;
             param.DbType = dbType;
             return param;
@@ -297,8 +297,9 @@ namespace NDO.Provider
         public override IDataParameter CreateParameter(NDOParameter np)
         {
             SqlParameter param = (SqlParameter)base.CreateParameter(np);
-            // Same rule as the other overload: -2 leaves the size to be taken from the value.
-            if (np.Size != -2)
+            // Same rule as the other overload: DefaultSizeValue leaves the size to be taken from
+            // the value.
+            if (np.Size != NDOParameter.DefaultSizeValue)
                 param.Size = np.Size;
             return param;
         }
@@ -605,7 +606,7 @@ namespace NDO.Provider
             return ds;
         }
 
-        #region Load Shcema
+        #region Load Schema
 
         /// <summary>
         /// 获取表
@@ -874,12 +875,12 @@ namespace NDO.Provider
                     ProcedureSchema.ParameterSchema pSchema = new ProcedureSchema.ParameterSchema(
                         ps,
                         spParam.ParameterName,
-                        ((SqlParameter)(spParam as SqlParameter)).SqlDbType.ToString(),
+                        (spParam as SqlParameter).SqlDbType.ToString(),
                         spParam.DbType,
                         spParam.Direction,
                         spParam.Size,
-                        (int)spParam.Scale,
-                        (int)spParam.Precision,
+                        spParam.Scale,
+                        spParam.Precision,
                         spParam.IsNullable
                         );
 
