@@ -48,30 +48,30 @@ namespace NDO
 		/// <summary>
 		/// Untyped form; the getters below return typed values for a named output parameter.
 		/// </summary>
-		object	GetOutValue(string paramterName);
+		object	GetOutValue(string parameterName);
 
 		/// <summary>
 		/// 获取存储过程的返回参数(指定输出参数名)
 		/// </summary>
-		/// <param name="paramterName">参数名</param>
+		/// <param name="parameterName">参数名</param>
 		/// <returns></returns>
-		bool		GetBoolean(string paramterName);
+		bool		GetBoolean(string parameterName);
 		/// <summary>
 		/// 获取存储过程的返回参数(指定输出参数名)
 		/// </summary>
-		/// <param name="paramterName"></param>
+		/// <param name="parameterName"></param>
 		/// <returns></returns>
-		byte		GetByte(string paramterName);
-		char		GetChar(string paramterName);
-		DateTime	GetDateTime(string paramterName);
-		decimal		GetDecimal(string paramterName);
-		double		GetDouble(string paramterName);
-		float			GetFloat(string paramterName);
-		Guid			GetGuid(string paramterName);
-		Int16		GetInt16(string paramterName);
-		Int32		GetInt32(string paramterName);
-		Int64		GetInt64(string paramterName);
-		String		GetString(string paramterName);
+		byte		GetByte(string parameterName);
+		char		GetChar(string parameterName);
+		DateTime	GetDateTime(string parameterName);
+		decimal		GetDecimal(string parameterName);
+		double		GetDouble(string parameterName);
+		float			GetFloat(string parameterName);
+		Guid			GetGuid(string parameterName);
+		Int16		GetInt16(string parameterName);
+		Int32		GetInt32(string parameterName);
+		Int64		GetInt64(string parameterName);
+		String		GetString(string parameterName);
 
 
 		/// <summary>

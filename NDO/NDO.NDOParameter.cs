@@ -17,15 +17,15 @@ namespace NDO
         /// The type defaults to DbType.String, the direction to Input, and the size to
         /// DefaultSizeValue.
         /// </summary>
-        public NDOParameter(string paramterName, object value)
+        public NDOParameter(string parameterName, object value)
 		{
-			this.ParameterName=paramterName;
+			this.ParameterName=parameterName;
 			this.value=value;
 		}
 
-        public NDOParameter(string paramterName,object value,DbType type)
+        public NDOParameter(string parameterName,object value,DbType type)
 		{
-			this.ParameterName=paramterName;
+			this.ParameterName=parameterName;
 			this.value=value;
 			this.dbType=type;
 		}
@@ -35,13 +35,13 @@ namespace NDO
         /// Creates a new  NDOParameter with given name, type, 
         /// parameter size, and parameter direction.
         /// </summary>
-        /// <param name="paramterName"></param>
+        /// <param name="parameterName"></param>
         /// <param name="type"></param>
         /// <param name="size"></param>
         /// <param name="direction"></param>
-        public NDOParameter(string paramterName,DbType type, int size, ParameterDirection direction)
+        public NDOParameter(string parameterName,DbType type, int size, ParameterDirection direction)
         {
-            this.ParameterName = paramterName;
+            this.ParameterName = parameterName;
             this.dbType = type;
             this.direction = direction;
             this.size = size;
@@ -50,31 +50,31 @@ namespace NDO
         /// <summary>
         /// No value is set, so Value stays null.
         /// </summary>
-        public NDOParameter(string paramterName, DbType type, int size)
+        public NDOParameter(string parameterName, DbType type, int size)
         {
-            this.ParameterName = paramterName;
+            this.ParameterName = parameterName;
             this.dbType = type;
             this.size = size;
         }
 
-        public NDOParameter(string paramterName, object value, DbType type, int size, 
+        public NDOParameter(string parameterName, object value, DbType type, int size, 
             ParameterDirection direction)
         {
-            this.ParameterName=paramterName;
+            this.ParameterName=parameterName;
             this.value=value;
             this.dbType=type;
             this.direction=direction;
             this.size=size;
         }
 
-		private string paramterName=null;
+		private string parameterName=null;
         /// <summary>
 		/// the param name
 		/// </summary>
 		public string ParameterName 
 		{	
-            get { return paramterName; }
-			set { paramterName = value; }
+            get { return parameterName; }
+			set { parameterName = value; }
 		}
 		
 

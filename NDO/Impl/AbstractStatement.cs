@@ -213,7 +213,7 @@ namespace NDO.Impl
 			// then read back the same entry.
 			if ( !paramCache.Contains( key ) )
 			{
-				cachedParameters = CreateParamterSet( ) ;
+				cachedParameters = CreateParameterSet( ) ;
 				CacheParameters( key , cachedParameters ) ;
 			}
 			// The array is read back from the cache even after it was just created here, so every
@@ -230,7 +230,7 @@ namespace NDO.Impl
 		/// 创建参数对像数组
 		/// </summary>
 		/// <returns>参数对像数组</returns>
-		private IDataParameter[ ] CreateParamterSet( )
+		private IDataParameter[ ] CreateParameterSet( )
 		{
 			IDataParameter[ ] cachedParameters = new IDataParameter[ parameters.Count ] ;
 			int k = 0;
@@ -372,7 +372,7 @@ namespace NDO.Impl
 				if ( Db.IsEnableParamCache )
 					commandParameters = GetCachedParameterSet( ) ;
 				else
-					commandParameters = CreateParamterSet( ) ;
+					commandParameters = CreateParameterSet( ) ;
 
 				if ( commandParameters == null ) 
 					throw new ArgumentException( "创建 Sql Parameter 失败！" );
@@ -384,7 +384,7 @@ namespace NDO.Impl
 				
 				object[ ] parameterValues = new object[ commandParameters.Length ] ;
 				// Values are copied in this dictionary's own enumeration order, the same order
-				// CreateParamterSet walks, so index i of the value array lines up with index i of
+				// CreateParameterSet walks, so index i of the value array lines up with index i of
 				// a freshly created parameter array.
 				parameters.Values.CopyTo( parameterValues , 0 ) ;
 				AssignParameterValues( commandParameters , parameterValues ) ;

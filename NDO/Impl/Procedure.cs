@@ -227,14 +227,14 @@ namespace NDO.Impl
             }
         }
 
-        public object GetOutValue(string paramterName)
+        public object GetOutValue(string parameterName)
         {
             if (this.OutParams.Count >= 1)
             {
                 if (Db.DBProvider.UseNamedPrefixInParameter)
-                    paramterName = Db.DBProvider.FormatParameterNameForParameter(paramterName);
-                if (this.outParameters.Contains(paramterName))
-                    return this.outParameters[paramterName];
+                    parameterName = Db.DBProvider.FormatParameterNameForParameter(parameterName);
+                if (this.outParameters.Contains(parameterName))
+                    return this.outParameters[parameterName];
             }
 
             return null;
