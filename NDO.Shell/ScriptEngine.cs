@@ -265,8 +265,7 @@ namespace NDO.Shell
 				throw new System.ArgumentNullException("methodName");
 			}
 			if (!engine.IsRunning) this.Run();
-			char[] tmp = {'.'};
-			string[] names = methodName.Split(tmp);
+			string[] names = methodName.Split('.');
 			if (names.Length < 2)
 			{
 				throw new System.ArgumentNullException("methodName");
@@ -279,8 +278,7 @@ namespace NDO.Shell
 			{
 				throw new System.ArgumentNullException("methodName");
 			}
-			string RootNamespace = engine.RootNamespace;
-			string fullTypeName = RootNamespace + "." + cls;			
+			string fullTypeName = engine.RootNamespace + "." + cls;			
 			// throwOnError is true, so an unknown class raises TypeLoadException rather than
 			// returning null.
 			Type t = engine.Assembly.GetType(fullTypeName ,true,true);

@@ -77,7 +77,7 @@ namespace NDO.Shell
 		protected void Prepared(string script)
 		{
             // Null when no "vsa" section is configured. Config references are then skipped.
-            VsaConfig config = (VsaConfig) ConfigurationSettings.GetConfig("vsa");
+            VsaConfig config = (VsaConfig) ConfigurationSettings.GetConfig(ScriptShellHandler.SECTION_NAME);
 
 			if (script == null || script.Length == 0)
 			{
@@ -126,9 +126,8 @@ namespace NDO.Shell
 				Prepared(script);
 				shell.Run();
 				// The script must compile into a "module1" type with an "execute" method.
-				object o = shell.Invoke("module1.execute", new object[]{});
-				if (log.IsDebugEnabled) log.Debug(o);
-				result = o;
+				result = shell.Invoke("module1.execute", new object[]{});
+				if (log.IsDebugEnabled) log.Debug(result);
 			}
 			finally
 			{
