@@ -147,10 +147,9 @@ namespace NDO.Tools
             {
                 System.IO.File.Delete(tpName);
             }
-            System.IO.FileStream fs = System.IO.File.Create(tpName);
             // The stream from File.Create must be closed before StreamWriter opens the same path,
             // or the open would fail on a sharing conflict.
-            using (fs) { }
+            using (System.IO.File.Create(tpName)) { }
             using (TextWriter tw = new StreamWriter(tpName))
             {
                 tw.Write(code);

@@ -18,7 +18,7 @@ namespace NDO.Tools
 
                 // Identity columns read through Convert.ToInt32, so the generated getter returns
                 // an int whatever DbType maps to.
-                if (col is TableSchema.ColumnSchema && (col as TableSchema.ColumnSchema).IsIndentity)
+                if (col.IsIndentity)
                 {
                     stb.WriteLine("\t\t\tget { return System.Convert.ToInt32(this[\"" + col.Name + "\"]); }");
                 }
