@@ -667,12 +667,18 @@ namespace NDO
         }
 
         /// <summary>
-        /// Binds the value under a name of its own (__n, its place among the parameters) and
+        /// Counts the values bound by every query, so that no two share a name.
+        /// </summary>
+        private static long bindCount = 0;
+
+        /// <summary>
+        /// Binds the value under a name of its own (__n, n counted over all queries, so a
+        /// sub-query's values keep their names when they are added to the outer query) and
         /// returns its placeholder.
         /// </summary>
         internal string Bind(object value)
         {
-            string name = "__" + parameters.Count;
+            string name = "__" + System.Threading.Interlocked.Increment(ref bindCount);
             parameters.Add(name, value);
             return provider.NamedPrefix + name;
         }

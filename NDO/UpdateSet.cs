@@ -3,9 +3,9 @@ using System;
 namespace NDO
 {
 	/// <summary>
-	/// UpdateSet 一个 SET 列: "column = @__n," bound to ParamValue. The parameter is named by its
-	/// place in the query's parameters, not after the column, so that no criterion's parameter
-	/// (named after its column) equals it, contains it or is contained in it.
+	/// UpdateSet 一个 SET 列: "column = @__n," bound to ParamValue. The parameter is named by a
+	/// number that Query.Bind counts over all queries, not after the column, so that no criterion's
+	/// parameter (named after its column) equals it, contains it or is contained in it.
 	/// </summary>
 	public class UpdateSet : ICriteriaBase
 	{
