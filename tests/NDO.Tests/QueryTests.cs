@@ -70,6 +70,9 @@ namespace NDO.Tests
             Assert.Equal(new[] { "cid" }, NamesWhere(Ex.In("dept_id", "SELECT dept_id FROM q_dept WHERE dname = 'ops'")));
             Query sub = mgr.CreateQuery("q_dept").SelectColumn("dept_id").Where("dname", "dev");
             Assert.Equal(new[] { "ann", "bob" }, NamesWhere(Ex.In("dept_id", sub)));
+            // A sub-query's bound values do not replace the outer query's.
+            Query subIn = mgr.CreateQuery("q_dept").SelectColumn("dept_id").Where(Ex.In("dept_id", 2, 9));
+            Assert.Equal(new[] { "ann", "bob", "cid" }, NamesWhere(Ex.Or(Ex.In("emp_id", 1, 2), Ex.In("dept_id", subIn))));
             Assert.Equal(new[] { "bob", "cid" }, NamesWhere(Ex.Between("salary", 150, 300)));
             Assert.Equal(new[] { "ann", "dan" }, NamesWhere(Ex.Or("name", "ann", "dan")));
             Assert.Equal(new[] { "ann", "dan" }, NamesWhere(Ex.Or("age", Op.LessThan, 35, Op.GreaterThan, 45)));
@@ -306,6 +309,9 @@ namespace NDO.Tests
         {
             Assert.Equal(1, mgr.CreateQuery("q_emp").Set("age", 99).Where("age", 30).Update());
             Assert.Equal(99, Convert.ToInt32(Db.Scalar("SELECT age FROM q_emp WHERE name = 'ann'")));
+            Query sub = mgr.CreateQuery("q_dept").SelectColumn("dept_id").Where(Ex.In("dept_id", 2, 9));
+            Assert.Equal(1, mgr.CreateQuery("q_emp").Set("name", "sub").Where(Ex.In("dept_id", sub)).Update());
+            Assert.Equal("sub", Db.Scalar("SELECT name FROM q_emp WHERE emp_id = 3"));
         }
     }
 }
